@@ -1,0 +1,7 @@
+using UnityEngine;
+
+class TrailSection {
+	public Vector3 point;
+	public Vector3 upDir;
+	public float time;
+}

@@ -1,5 +1,7 @@
 [global::System.Serializable]
 public partial class majs : global::UnityEngine.MonoBehaviour {
+    public float scrollSpeed;
+    public int Dir;
     public majs()
     {
         this.scrollSpeed = ((float)0.2f);

@@ -1,14 +1,3 @@
-public enum BOW_GameState	//没哟用
-{
-	None,
-	Show,
-	Fight,
-    ResultUI,
-	Result,
-    OverShow,
-	Over
-}
-
 public enum BOW_MenuState
 {
 	None,

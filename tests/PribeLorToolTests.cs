@@ -1,0 +1,51 @@
+// J26: PribeLorTool, placed in a scene with its fields set, drives its own transform along its
+// curve frame by frame: position, scale or rotation.
+using UnityEngine;
+using Xunit;
+
+public class PribeLorToolTests
+{
+	// A straight curve from (0, 0) to (1, 1) played over 2 s, scaled to the target.
+	static PribeLorTool Place(string name, float target)
+	{
+		PribeLorTool tool = new GameObject(name).AddComponent<PribeLorTool>();
+		tool.mCurve = new AnimationCurve(new Keyframe(0, 0, 1, 1), new Keyframe(1, 1, 1, 1));
+		tool.mTargetValue = target;
+		tool.mPlayTime = 2;
+		tool.mWrapMode = WrapMode.Once;
+		return tool;
+	}
+
+	[Fact]
+	public void MovesScalesAndTurnsAlongItsCurve()
+	{
+		Host.Reset();
+		PribeLorTool mover = null, scaler = null, turner = null;
+		Host.RegisterScene("PribeLorToolScene", () =>
+		{
+			mover = Place("mover", 4);
+			mover.mMovePositionX = true;
+			scaler = Place("scaler", 3);
+			scaler.mMoveScaleY = true;
+			turner = Place("turner", 90);
+			turner.mMoveRotationZ = true;
+		});
+		Host.LoadScene("PribeLorToolScene");
+
+		Host.Step();
+		Assert.Equal(0, mover.transform.localPosition.x, 3);
+
+		// Fifty more frames: the last sample is taken at 1 s of 2, half way along the curve.
+		Host.Run(1f);
+		Assert.Equal(2, mover.transform.localPosition.x, 3);
+		Assert.Equal(1.5f, scaler.transform.localScale.y, 3);
+		Assert.Equal(45, turner.transform.localEulerAngles.z, 2);
+		Assert.Equal(1, scaler.transform.localScale.x, 3);
+
+		// Past the curve's end the Once wrap mode holds its last key.
+		Host.Run(2f);
+		Assert.Equal(4, mover.transform.localPosition.x, 3);
+		Assert.Equal(3, scaler.transform.localScale.y, 3);
+		Assert.Equal(90, turner.transform.localEulerAngles.z, 2);
+	}
+}

@@ -227,7 +227,7 @@ public class DYMsgManager : MonoBehaviour
     static public IEnumerator WaitEnable()
     {
         yield return new WaitForSeconds(1);
-        DYMsgManager.IsEnable = true;
+        DYMsgManager.IsEnable = DYMsgDownload.IsFinish;
     }
 
     static public IEnumerator WaitDisable()

@@ -2,7 +2,8 @@
  * The start: the part of a Unity player that this project needs. It sets persistentDataPath, loads
  * the first scene (BOW_MainMenu, or the one given by --scene) and runs frames in real time,
  * printing the log, each scene load, the sounds and what OnGUI draws when it changes. Commands come
- * from standard input, one a line: wait SECONDS, contact OBJECT OBJECT, key NAME down|up, quit.
+ * from standard input, one a line: wait SECONDS, contact OBJECT OBJECT, key NAME down|up,
+ * press BUTTON, quit.
  * The end of the input ends the run.
  */
 using System;
@@ -107,11 +108,14 @@ namespace Example
 				else
 					Console.WriteLine("key: NAME down|up");
 				break;
+			case "press":
+				Host.PressButton(command.Substring(5).Trim());
+				break;
 			case "quit":
 				Environment.Exit(0);
 				break;
 			default:
-				Console.WriteLine("commands: wait SECONDS | contact OBJECT OBJECT | key NAME down|up | quit");
+				Console.WriteLine("commands: wait SECONDS | contact OBJECT OBJECT | key NAME down|up | press BUTTON | quit");
 				break;
 			}
 			return clock;

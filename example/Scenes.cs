@@ -22,7 +22,7 @@ namespace Example
 			Host.RegisterScene("BOW_MainMenu", () => Menu<BOW_MainMenuProcess>("Bowling_UI_Menu",
 				"menu_play", "menu_guide", "menu_setting", "menu_exit", "Button_mall"));
 			Host.RegisterScene("BOW_ModeMenu", () => Menu<BOW_ModeMenuProcess>("Bowling_UI_Mode selection").adTex = Textures("mode_ad", 7));
-			Host.RegisterScene("BOW_ChallengeMenu", () => Menu<BOW_ChallengeMenuProcess>("Bowling_UI_Select the challenge score"));
+			Host.RegisterScene("BOW_ChallengeMenu", BuildChallenge);
 			Host.RegisterScene("BOW_Character1PMenu", () => Menu<BOW_Character1PMenuProcess>("Bowling_UI_title_role selection"));
 			Host.RegisterScene("BOW_Character2PMenu", () => Menu<BOW_Character2PMenuProcess>("Bowling_UI_title_role selection"));
 			Host.RegisterScene("BOW_Hand1PMenu", () => Menu<BOW_Hand1PMenuProcess>("Bowling_UI_strong hand"));
@@ -89,6 +89,16 @@ namespace Example
 			store.adTex = Textures("ball_ad", 18);
 			store.ballTex = Textures("ball_name", 18);
 			store.iconTex = Textures("ball_icon", 18);
+		}
+
+		// The frames of won challenges are hidden until the menu shows them.
+		static void BuildChallenge()
+		{
+			BOW_ChallengeMenuProcess challenge = Menu<BOW_ChallengeMenuProcess>("Bowling_UI_Select the challenge score");
+			for (int i = 1; i <= 3; i++)
+			{
+				challenge.menuRoot.Find("Special frame_Res" + i).renderer.enabled = false;
+			}
 		}
 
 		static void BuildOption()

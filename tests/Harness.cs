@@ -5,6 +5,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Reflection;
+using System.Reflection.Emit;
 using System.Threading;
 using UnityEngine;
 
@@ -95,7 +96,7 @@ public sealed class Harness : IDisposable
 		while (DateTime.UtcNow < end)
 		{
 			if (line.StartsWith("1P\t") ? BOW_GameFifo.GetMsg1P(false) != string.Empty
-				: line.StartsWith("2P\t") ? BOW_GameFifo.GetMsg2P(false) != string.Empty : false)
+				: line.StartsWith("2P\t") ? BOW_GameFifo.GetMsg2P(false) != string.Empty : true)
 			{
 				break;
 			}
@@ -149,8 +150,8 @@ public sealed class Harness : IDisposable
 		}
 	}
 
-	// Closes the platform link, then runs every static initializer of the game's classes again,
-	// as a new process would have them.
+	// Closes the platform link, then sets the game's statics to their defaults and runs every static
+	// initializer of the game's classes again, as a new process would have them.
 	static void ResetGame()
 	{
 		BindingFlags flags = BindingFlags.NonPublic | BindingFlags.Static;
@@ -158,9 +159,22 @@ public sealed class Harness : IDisposable
 		typeof(BOW_GameFifo).GetMethod("CloseLink", flags).Invoke(null, new object[] { link });
 		foreach (Type type in typeof(BOW_GameProcess).Assembly.GetTypes())
 		{
+			// statics without an initializer start at their default in a new process
+			foreach (FieldInfo field in type.GetFields(flags | BindingFlags.Public | BindingFlags.DeclaredOnly))
+			{
+				if (!field.IsLiteral && !field.IsInitOnly && !type.IsGenericTypeDefinition)
+				{
+					field.SetValue(null, field.FieldType.IsValueType ? Activator.CreateInstance(field.FieldType) : null);
+				}
+			}
 			if (type.TypeInitializer != null && !type.IsGenericTypeDefinition)
 			{
-				type.TypeInitializer.Invoke(null, null);
+				// ConstructorInfo.Invoke does not run an initializer twice: call its body
+				DynamicMethod init = new DynamicMethod("init", null, Type.EmptyTypes, typeof(Harness).Module, true);
+				ILGenerator il = init.GetILGenerator();
+				il.Emit(OpCodes.Call, type.TypeInitializer);
+				il.Emit(OpCodes.Ret);
+				((Action)init.CreateDelegate(typeof(Action)))();
 			}
 		}
 	}

@@ -693,7 +693,7 @@ public class BOW_GameProcess : MonoBehaviour {
 		}
 
 		// 新手引导
-		if (BOW_OptionMenuProcess.defultIntro == 0)
+		if (BOW_OptionMenuProcess.curIntro == 0)
 		{
 			if (state == "Ready" || state == "Force")
 			{
@@ -841,7 +841,7 @@ public class BOW_GameProcess : MonoBehaviour {
 	
 	private void checkInput()
     {
-		if (DYMsgManager.IsEnable)
+		if (DYMsgManager.IsEnable || BOW_OffLineProcess.g_ConnectState == -1)
 			return;
 		
 		string sTemp1P = BOW_GlobalProcess.GetFifoMsg1P(true);

@@ -94,8 +94,8 @@ public class BOW_MainMenuProcess : MonoBehaviour {
 		menuList.Add(menuRoot.Find("menu_play").gameObject);
         menuList.Add(menuRoot.Find("menu_guide").gameObject);
 		menuList.Add(menuRoot.Find("menu_setting").gameObject);
-		menuList.Add(menuRoot.Find("menu_exit").gameObject);
         menuList.Add(menuRoot.Find("Button_mall").gameObject);
+		menuList.Add(menuRoot.Find("menu_exit").gameObject);
 		menuIndex = 0;
 		curHilightMenu = menuList[menuIndex] as GameObject;
 		notifyMenuState(curHilightMenu, BOW_MenuState.Active, 0);

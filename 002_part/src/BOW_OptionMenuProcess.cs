@@ -116,6 +116,7 @@ public class BOW_OptionMenuProcess : MonoBehaviour
 		optionMenuType.Add(optionMenu.Find("Option setting/title bar 2").gameObject);
 		optionMenuType.Add(optionMenu.Find("Option setting/title bar 3").gameObject);
 		optionMenuType.Add(optionMenu.Find("Option setting/title bar 4").gameObject);
+		optionMenuType.Add(optionMenu.Find("Option setting/title bar 5").gameObject);
 		
 		optionMenuButton.Clear();
 		optionMenuButton.Add(optionMenu.Find("push-button/return").gameObject);

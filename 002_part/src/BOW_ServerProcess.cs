@@ -63,7 +63,7 @@ public class BOW_ServerProcess : MonoBehaviour
                 {
                     continue;
                 }
-                if (IsReg)
+                if (!IsReg)
                 {
                     ServerResult = enumServerResult.Error;
                     ErrorID = 2;

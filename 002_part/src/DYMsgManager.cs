@@ -220,13 +220,13 @@ public class DYMsgManager : MonoBehaviour
             go.name = "DYMsgManager";
             Me = go.AddComponent<DYMsgManager>();
         }
-        Me.StartCoroutine(WaitEnable());
-        Me.StartCoroutine(DYMsgDownload.DownloadThread());
+        Me.StartCoroutine(WaitEnable(Me.StartCoroutine(DYMsgDownload.DownloadThread())));
     }
 
-    static public IEnumerator WaitEnable()
+    static public IEnumerator WaitEnable(Coroutine download)
     {
         yield return new WaitForSeconds(1);
+        yield return download;
         DYMsgManager.IsEnable = DYMsgDownload.IsFinish;
     }
 

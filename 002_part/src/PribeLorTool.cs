@@ -84,9 +84,9 @@ public class PribeLorTool : MonoBehaviour
             mChangeValue = mCurve.Evaluate(1 - time);
         }
 
-        // The sample is scaled by the range only, with no offset added: curve value 0.5, start 1
-        // and target 3 give 1.
-        mChangeValue *= (mTargetValue - mStartValue);
+        // The sample is scaled by the range and offset by the start: curve value 0.5, start 1 and
+        // target 3 give 2.
+        mChangeValue = mStartValue + mChangeValue * (mTargetValue - mStartValue);
         // Time advances after sampling, so the first frame uses time 0, and it keeps advancing
         // while stopped.
         mRunTime += Time.deltaTime;

@@ -25,6 +25,7 @@ namespace UnityEngine
 			get
 			{
 				var t = new Texture2D(2, 2);
+				t.name = url;
 				t.LoadImage(bytes);
 				return t;
 			}

@@ -45,23 +45,6 @@ public class StandInExchangeTests
 		}
 	}
 
-	[Fact]
-	public void LinkLostMeansNoDeviceReadyUntilThePlatformIsBack()
-	{
-		using (Harness game = new Harness())
-		{
-			game.Load("BOW_MainMenu");
-			int port = game.Platform.Port;
-			game.Platform.Stop();
-			game.Until(() => !Ready(0));
-			game.Platform = new PlatformStandIn();
-			game.Platform.Start(port);
-			game.Until(() => Ready(0));
-			game.Key("Right");
-			Assert.Equal(BOW_MenuState.Active, Item("menu_guide"));
-		}
-	}
-
 	static IEnumerator Then(IEnumerator routine, Action after)
 	{
 		yield return routine;

@@ -48,6 +48,14 @@ static class Lane
 
 	public static void Roll(params int[] pins)
 	{
+		Knock(pins);
+		Run(() => Ball() == "Init" || BOW_GameProcess.GameStep >= BOW_GameState.OverShow);
+		Assert.Empty(Harness.Problems());
+	}
+
+	// The physics engine's reports for one ball: on the track, through the given pins, on the back wall.
+	public static void Knock(params int[] pins)
+	{
 		Host.Contact(BOW_GameProcess.BallName, BOW_GameProcess.TrackName);
 		foreach (int pin in pins)
 		{
@@ -56,8 +64,6 @@ static class Lane
 			Host.Contact(name, BOW_GameProcess.PlaneName);
 		}
 		Host.Contact(BOW_GameProcess.BallName, BOW_GameProcess.BackWallName);
-		Run(() => Ball() == "Init" || BOW_GameProcess.GameStep >= BOW_GameState.OverShow);
-		Assert.Empty(Harness.Problems());
 	}
 
 	public static int[] Pins(int from, int to)

@@ -130,6 +130,12 @@ public sealed class Harness : IDisposable
 		return names;
 	}
 
+	// The highlight state of a menu item (its BOW_MenuObject).
+	public static BOW_MenuState MenuState(string item)
+	{
+		return Host.Find(item).GetComponent<BOW_MenuObject>().state;
+	}
+
 	// Exceptions the scripts threw since the start (the engine logs them and goes on).
 	public static string[] Problems()
 	{

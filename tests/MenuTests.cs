@@ -46,22 +46,17 @@ public class MenuTests
 		return At(root, path).renderer.material.mainTexture.name;
 	}
 
-	static BOW_MenuState State(string item)
-	{
-		return GameObject.Find(item).GetComponent<BOW_MenuObject>().state;
-	}
-
 	[Fact]
 	public void MainMenuWrapsRoundItsFiveItemsAndOpensEach()
 	{
 		using (Harness game = new Harness())
 		{
 			game.Load("BOW_MainMenu");
-			Assert.Equal(BOW_MenuState.Active, State("menu_play"));
+			Assert.Equal(BOW_MenuState.Active, Harness.MenuState("menu_play"));
 			Press(game, "Back", "Left");
 			Assert.Equal("BOW_MainMenu", game.Scene);
-			Assert.Equal(BOW_MenuState.Active, State("menu_exit"));
-			Assert.Equal(BOW_MenuState.DisActive, State("menu_play"));
+			Assert.Equal(BOW_MenuState.Active, Harness.MenuState("menu_exit"));
+			Assert.Equal(BOW_MenuState.DisActive, Harness.MenuState("menu_play"));
 			Press(game, "Enter");
 			Assert.Equal("BOW_LeaveMenu", game.Scene);
 			Press(game, "Back", "Up", "Up", "Enter");
@@ -78,14 +73,7 @@ public class MenuTests
 	static void Bowl(Harness game)
 	{
 		game.Send("1P\t1P_Dev:0:Throw:5:500:500", 3);
-		Host.Contact("BowlingBall", "BowlingTrack");
-		for (int i = 1; i <= 10; i++)
-		{
-			string pin = "BowlingPing" + i.ToString("00");
-			Host.Contact("BowlingBall", pin);
-			Host.Contact(pin, "BowlingPlane");
-		}
-		Host.Contact("BowlingBall", "BowlingBackWall");
+		Lane.Knock(Lane.Pins(1, 10));
 		game.Frames(1);
 	}
 
@@ -408,7 +396,7 @@ public class MenuTests
 		{
 			game.Load("BOW_OptionMenu");
 			Press(game, "Left", "Down", "Right", "Right", "Right", "Down", "Right", "Down", "Right", "Down", "Right");
-			Assert.Equal(BOW_MenuState.Active, State("bowling bowl_9"));
+			Assert.Equal(BOW_MenuState.Active, Harness.MenuState("bowling bowl_9"));
 			Press(game, "Down", "Right", "Right", "Enter");
 			Assert.Equal("BOW_MainMenu", game.Scene);
 

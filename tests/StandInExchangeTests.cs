@@ -13,11 +13,6 @@ public class StandInExchangeTests
 		return BOW_GameFifo.Devices[device].Status == enumDeviceStatus.Ready;
 	}
 
-	static BOW_MenuState Item(string name)
-	{
-		return Host.Find(name).GetComponent<BOW_MenuObject>().state;
-	}
-
 	[Fact]
 	public void PlatformLinkCarriesScenesDevicesAndControllerText()
 	{
@@ -28,7 +23,7 @@ public class StandInExchangeTests
 			// the second channel moves the menu too; the first one selects; the platform is told
 			// the input scene
 			game.Send("2P\tRight:Down");
-			Assert.Equal(BOW_MenuState.Active, Item("menu_guide"));
+			Assert.Equal(BOW_MenuState.Active, Harness.MenuState("menu_guide"));
 			game.Key("Enter");
 			game.Frames(0.5f);
 			Assert.Equal("BOW_Hand1PMenu", game.Scene);
@@ -183,14 +178,14 @@ public class StandInExchangeTests
 			Assert.DoesNotContain("board.png ->", asked);
 			Assert.False(DYMsgManager.IsEnable);
 			game.Key("Right");
-			Assert.Equal(BOW_MenuState.Active, Item("menu_guide"));
+			Assert.Equal(BOW_MenuState.Active, Harness.MenuState("menu_guide"));
 		}
 		using (Harness game = new Harness(server: true))
 		{
 			LoadUntilLogged(game, "No Message");
 			Assert.False(DYMsgManager.IsEnable);
 			game.Key("Right");
-			Assert.Equal(BOW_MenuState.Active, Item("menu_guide"));
+			Assert.Equal(BOW_MenuState.Active, Harness.MenuState("menu_guide"));
 		}
 	}
 }

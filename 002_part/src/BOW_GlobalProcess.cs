@@ -65,13 +65,12 @@ public class BOW_GlobalProcess
 	static public int g_MaxSocre = 0;
 
 	// 常驻物件(存在即已初始化)
-	static GameObject g_GlobalObject;
 	static MonoBehaviour g_GlobalBehaviour;
 
 	//------------------------------------------------------------
 	static public void InitGlobal()
 	{
-		if (g_GlobalObject != null)
+		if (g_GlobalBehaviour != null)
 			return;
 
 		SystemLanguage language = Application.systemLanguage;
@@ -90,10 +89,10 @@ public class BOW_GlobalProcess
 		BOW_SoundProcess.LoadConfig();
 		AchievementManager.Init();
 
-		g_GlobalObject = new GameObject("BOW_GlobalProcess");
-		Object.DontDestroyOnLoad(g_GlobalObject);
-		g_GlobalObject.AddComponent<BOW_SoundProcess>();
-		g_GlobalBehaviour = g_GlobalObject.AddComponent<BOW_LoadingProcess>();
+		GameObject globalObject = new GameObject("BOW_GlobalProcess");
+		Object.DontDestroyOnLoad(globalObject);
+		globalObject.AddComponent<BOW_SoundProcess>();
+		g_GlobalBehaviour = globalObject.AddComponent<BOW_LoadingProcess>();
 
 		BOW_GameFifo.Connect();
 

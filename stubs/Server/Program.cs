@@ -1,6 +1,7 @@
 // Stand-in for the game server and the message server: console start.
 // Server [--port 8089] [--message-file PATH --message-version N --message-command TEXT]
-// Runs until standard input closes or Ctrl+C.
+// Runs until standard input closes or Ctrl+C. A line `expire TOKEN` typed into it expires that
+// token (the game's next request with it gets ERR 118), as the real server's tokens expire.
 using System;
 using System.IO;
 using System.Threading;
@@ -44,7 +45,14 @@ static class Program
 		Console.CancelKeyPress += (s, e) => { e.Cancel = true; done.Set(); };
 		Thread stdin = new Thread(() =>
 		{
-			while (Console.In.ReadLine() != null) { }
+			string line;
+			while ((line = Console.In.ReadLine()) != null)
+			{
+				if (!line.StartsWith("expire ", StringComparison.Ordinal)) continue;
+				string token = line.Substring(7).Trim();
+				server.ExpireToken(token);
+				Console.WriteLine("token " + token + " expired");
+			}
 			done.Set();
 		});
 		stdin.IsBackground = true;

@@ -46,14 +46,16 @@ public class iTween : MonoBehaviour
 
 	void Update()
 	{
-		if (delay > 0) { delay -= Time.deltaTime; return; }
-		elapsed += Time.deltaTime;
+		float dt = Time.deltaTime;
+		if (delay > 0) { delay -= dt; if (delay > 0) return; dt = -delay; }
+		elapsed += dt;
 		float t = Mathf.Clamp01(elapsed / duration), e = Ease(t);
 		transform.Translate(amount * ((backwards ? -1 : 1) * (e - lastEase)), Space.Self);
 		lastEase = e;
 		if (t < 1) return;
 		if (!pingPong && !loop) { Destroy(this); return; }
-		elapsed = lastEase = 0;
+		elapsed -= duration;
+		lastEase = 0;
 		if (pingPong) backwards = !backwards;
 		else transform.Translate(-amount, Space.Self);
 	}

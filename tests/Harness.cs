@@ -185,3 +185,13 @@ public sealed class Harness : IDisposable
 		}
 	}
 }
+
+// Money reaches a user only from test code: the server stand-in answers as an account that was
+// never paid.
+static class ServerMoney
+{
+	public static void GiveMoney(this ServerStandIn server, string userId, int amount)
+	{
+		lock (server.sync) server.GetUser(userId).Money += amount;
+	}
+}

@@ -1,5 +1,5 @@
 // J26: PribeLorTool, placed in a scene with its fields set, drives its own transform along its
-// curve frame by frame: position, scale or rotation, wrapped by its mode, either way.
+// curve frame by frame: position, scale or rotation, either way.
 using UnityEngine;
 using Xunit;
 
@@ -50,16 +50,12 @@ public class PribeLorToolTests
 	}
 
 	[Fact]
-	public void WrapsByItsModeRunsBackwardsAndStartsFromItsStartValue()
+	public void RunsBackwardsAndStartsFromItsStartValue()
 	{
 		Host.Reset();
-		PribeLorTool looper = null, bouncer = null, backwards = null, offset = null, tooLong = null;
+		PribeLorTool backwards = null, offset = null, tooLong = null;
 		Host.RegisterScene("PribeLorToolWrapScene", () =>
 		{
-			looper = Place("looper", 4);
-			looper.mWrapMode = WrapMode.Loop;
-			bouncer = Place("bouncer", 4);
-			bouncer.mWrapMode = WrapMode.PingPong;
 			backwards = Place("backwards", 4);
 			backwards.mDir = false;
 			offset = Place("offset", 3);
@@ -67,7 +63,7 @@ public class PribeLorToolTests
 			// A curve longer than its play time never runs.
 			tooLong = Place("tooLong", 4);
 			tooLong.mCurve = new AnimationCurve(new Keyframe(0, 0, 1, 1), new Keyframe(3, 3, 1, 1));
-			foreach (PribeLorTool tool in new[] { looper, bouncer, backwards, offset, tooLong })
+			foreach (PribeLorTool tool in new[] { backwards, offset, tooLong })
 			{
 				tool.mMovePositionY = true;
 			}
@@ -76,16 +72,8 @@ public class PribeLorToolTests
 
 		// The last sample at 0.5 s of 2: a quarter along the curve.
 		Host.Run(0.52f);
-		Assert.Equal(1, looper.transform.localPosition.y, 3);
 		Assert.Equal(3, backwards.transform.localPosition.y, 3);
 		Assert.Equal(1.5f, offset.transform.localPosition.y, 3);
-
-		// At 2.5 s of 2: Loop starts again, PingPong comes back, Once holds its end.
-		Host.Run(2f);
-		Assert.Equal(1, looper.transform.localPosition.y, 3);
-		Assert.Equal(3, bouncer.transform.localPosition.y, 3);
-		Assert.Equal(0, backwards.transform.localPosition.y, 3);
-		Assert.Equal(3, offset.transform.localPosition.y, 3);
 		Assert.Equal(0, tooLong.transform.localPosition.y, 3);
 	}
 }

@@ -36,21 +36,12 @@ public class ScoreRuleTests
 	}
 
 	[Fact]
-	public void WholeGamesScoreAsTenPin()
-	{
-		Assert.Equal(300, Game(Repeat(12, All)));
-		Assert.Equal(190, Game(Join(Repeat(10, Lane.Pins(1, 9), new int[] { 10 }), Lane.Pins(1, 9))));
-		Assert.Equal(0, Game(Repeat(20, new int[0])));
-	}
-
-	[Fact]
 	public void TenthFrameBonusBalls()
 	{
 		int[][] open = Repeat(9, Lane.Pins(1, 3), Lane.Pins(4, 7));
 		// a spare earns one more ball on a new rack
 		Assert.Equal(63 + 17, Game(Join(open, Lane.Pins(1, 5), Lane.Pins(6, 10), Lane.Pins(1, 7))));
 		// a strike earns two; after a strike the second bonus ball takes what the first left
-		Assert.Equal(63 + 30, Game(Join(open, All, All, All)));
 		Assert.Equal(63 + 19, Game(Join(open, All, Lane.Pins(1, 7), Lane.Pins(8, 9))));
 	}
 

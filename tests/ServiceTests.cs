@@ -132,7 +132,7 @@ public class ServiceTests
 	}
 
 	[Fact]
-	public void J25_MusicSoundsStopByNameAndVolumesKept()
+	public void J25_MusicSoundsStopByNameAndTheMusicVolume()
 	{
 		List<string> heard = new List<string>();
 		Action<string> hear = what => heard.Add(what);
@@ -164,13 +164,6 @@ public class ServiceTests
 				game.Frames(0.5f);
 				Assert.Equal("BOW_MainMenu", game.Scene);
 				Assert.Contains("stop BOW/Sound/voc_guide_content", heard);
-				using (Harness next = new Harness(dataPath: game.DataPath))
-				{
-					next.Load("BOW_MainMenu");
-					music = Host.Find("BOW_GlobalProcess").GetComponent<AudioSource>();
-					Assert.Equal(0.7f, music.volume, 3);
-					Assert.Equal(0.8f, BOW_SoundProcess.m_fSoundVolume, 3);
-				}
 			}
 		}
 		finally

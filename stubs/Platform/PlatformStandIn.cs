@@ -33,11 +33,6 @@ public class PlatformStandIn : IDisposable
 		Token = "tok" + NewCode(10);
 	}
 
-	public bool Connected
-	{
-		get { lock (sync) return client != null; }
-	}
-
 	public string[] Received
 	{
 		get { lock (received) return received.ToArray(); }

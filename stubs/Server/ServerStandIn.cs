@@ -12,7 +12,7 @@ using System.Threading.Tasks;
 
 public class ServerStandIn : IDisposable
 {
-	class User
+	internal class User
 	{
 		public int Money;
 		public List<string> Owned = new List<string>();
@@ -32,7 +32,7 @@ public class ServerStandIn : IDisposable
 		return list;
 	}
 
-	readonly object sync = new object();
+	internal readonly object sync = new object();
 	readonly Dictionary<string, User> users = new Dictionary<string, User>();
 	readonly HashSet<string> expired = new HashSet<string>();
 	int msgVersion;
@@ -65,12 +65,6 @@ public class ServerStandIn : IDisposable
 		Stop();
 	}
 
-	// test code only: no request adds money
-	public void GiveMoney(string userId, int amount)
-	{
-		lock (sync) GetUser(userId).Money += amount;
-	}
-
 	public void ExpireToken(string token)
 	{
 		lock (sync) expired.Add(token);
@@ -87,22 +81,12 @@ public class ServerStandIn : IDisposable
 		}
 	}
 
-	public void ClearMessage()
-	{
-		lock (sync) { msgFile = null; msgPicture = null; msgCommand = null; msgVersion = 0; }
-	}
-
-	public int Money(string userId)
-	{
-		lock (sync) return users.TryGetValue(userId, out User u) ? u.Money : 0;
-	}
-
 	public bool Owns(string userId, string item)
 	{
 		lock (sync) return users.TryGetValue(userId, out User u) && u.Owned.Contains(item);
 	}
 
-	User GetUser(string userId)
+	internal User GetUser(string userId)
 	{
 		if (!users.TryGetValue(userId, out User u))
 		{

@@ -143,8 +143,6 @@ namespace UnityEngine
 			uv = new Vector2[0];
 			triangles = new int[0];
 		}
-		public void RecalculateNormals() { }
-		public void RecalculateBounds() { }
 	}
 
 	public class MeshFilter : Component
@@ -169,7 +167,7 @@ namespace UnityEngine
 	{
 		public Vector3 velocity, angularVelocity, centerOfMass;
 		public float mass = 1, drag, angularDrag = 0.05f;
-		public bool isKinematic, useGravity = true;
+		public bool isKinematic;
 		public Vector3 position { get => transform.position; set => transform.position = value; }
 		public Quaternion rotation { get => transform.rotation; set => transform.rotation = value; }
 		static Vector3 Change(Vector3 v, ForceMode mode, float mass) =>
@@ -179,7 +177,6 @@ namespace UnityEngine
 		public void AddForce(Vector3 force, ForceMode mode) => velocity += Change(force, mode, mass);
 		public void AddTorque(Vector3 torque) => AddTorque(torque, ForceMode.Force);
 		public void AddTorque(Vector3 torque, ForceMode mode) => angularVelocity += Change(torque, mode, mass);
-		public void MovePosition(Vector3 position) => this.position = position;
 		public void MoveRotation(Quaternion rot) => rotation = rot;
 	}
 
@@ -283,7 +280,6 @@ namespace UnityEngine
 		public int layer;
 		public WrapMode wrapMode;
 		internal bool queued;
-		public float normalizedTime { get => time / length; set => time = value * length; }
 		public static implicit operator bool(AnimationState s) => s != null;
 	}
 

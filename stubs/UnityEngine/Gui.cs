@@ -48,8 +48,6 @@ namespace UnityEngine
 			if (Engine.S.layoutRow > 0) Engine.S.layoutX += pixels;
 			else Engine.S.layoutY += pixels;
 		}
-		public static void BeginVertical() { }
-		public static void EndVertical() { }
 		public static void BeginHorizontal() => Engine.S.layoutRow++;
 		public static void EndHorizontal()
 		{

@@ -155,8 +155,6 @@ namespace UnityEngine
 				foreach (Transform t in k.Walk()) yield return t;
 		}
 		public IEnumerator GetEnumerator() => kids.ToArray().GetEnumerator();
-		public int childCount => kids.Count;
-		public Transform GetChild(int index) => kids[index];
 		public Transform root => par == null ? this : par.root;
 
 		public Transform parent

@@ -22,16 +22,6 @@ namespace UnityEngine
 		{
 			for (int n = (int)Math.Ceiling(seconds / dt - 1e-4); n > 0; n--) Step(dt);
 		}
-		public static void RunRealtime(float seconds, float dt = 0.02f)
-		{
-			var clock = System.Diagnostics.Stopwatch.StartNew();
-			for (int n = 1; n <= (int)Math.Ceiling(seconds / dt - 1e-4); n++)
-			{
-				Step(dt);
-				int ahead = (int)(n * dt * 1000 - clock.ElapsedMilliseconds);
-				if (ahead > 0) System.Threading.Thread.Sleep(ahead);
-			}
-		}
 
 		// The physics engine's report that a and b touched: each gets OnCollisionEnter about the other.
 		public static bool Contact(string a, string b)
@@ -65,7 +55,6 @@ namespace UnityEngine
 			if (down && s.held.Add(key)) s.pendDown.Add(key);
 			if (!down && s.held.Remove(key)) s.pendUp.Add(key);
 		}
-		public static void SetMouse(Vector3 position, bool down) { Engine.S.mouse = position; SetKey(KeyCode.Mouse0, down); }
 		public static void PressButton(string text) => Engine.S.presses.Add(text);
 		public static IReadOnlyList<GuiRecord> Drawn => Engine.S.drawn;
 
@@ -117,11 +106,9 @@ namespace UnityEngine
 		public static bool GetKey(KeyCode key) => Engine.S.held.Contains(key);
 		public static bool GetKeyDown(KeyCode key) => Engine.S.down.Contains(key);
 		public static bool GetKeyUp(KeyCode key) => Engine.S.up.Contains(key);
-		public static bool GetMouseButton(int button) => GetKey(KeyCode.Mouse0 + button);
 		public static bool GetMouseButtonDown(int button) => GetKeyDown(KeyCode.Mouse0 + button);
 		public static bool GetMouseButtonUp(int button) => GetKeyUp(KeyCode.Mouse0 + button);
 		public static Vector3 mousePosition => Engine.S.mouse;
-		public static bool anyKeyDown => Engine.S.down.Count > 0;
 	}
 
 	public static class Screen
@@ -140,7 +127,6 @@ namespace UnityEngine
 	public static class QualitySettings
 	{
 		public static void SetQualityLevel(int index) => Engine.S.quality = index;
-		public static int GetQualityLevel() => Engine.S.quality;
 	}
 
 	public static class RenderSettings
@@ -243,8 +229,5 @@ namespace UnityEngine
 		public static float GetFloat(string key, float defaultValue = 0) =>
 			Get(key, 'f') is string s ? float.Parse(s, System.Globalization.CultureInfo.InvariantCulture) : defaultValue;
 		public static string GetString(string key, string defaultValue = "") => Get(key, 's') ?? defaultValue;
-		public static bool HasKey(string key) => Prefs.ContainsKey(key);
-		public static void DeleteKey(string key) { if (Prefs.Remove(key)) Save(); }
-		public static void DeleteAll() { Prefs.Clear(); Save(); }
 	}
 }

@@ -267,10 +267,14 @@ public class ComponentTests
 			Assert.Equal(2, root.Find("Jack2").position.x);
 			game.Key("Left", 1);
 			Assert.Equal(-2, root.Find("LILI2").position.x);
-			// 1P takes the pick back; the game waits for both.
+			// A pick holds until taken back: moves are ignored; the game waits for both.
 			game.Key("Enter");
+			game.Key("Left");
+			Assert.Equal(2, root.Find("Jack2").position.x);
 			game.Key("Back");
 			game.Key("Enter", 1);
+			game.Key("Right", 1);
+			Assert.Equal(-2, root.Find("LILI2").position.x);
 			Assert.Equal("BOW_CharacterMenu", game.Scene);
 			game.Key("Enter");
 			Assert.Equal(1, BOW_GameProcess.Game1P);

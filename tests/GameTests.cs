@@ -115,6 +115,8 @@ public class GameTests
 				game.Send("1P\t1P_Dev:0:Left:Up");
 				game.Key("TurnRight");
 				game.Send("1P\t1P_Dev:0:TurnRight:Up");
+				// the angle arrives in the same frame as a key from the remote
+				game.Send("2P\tUp:Down", 0);
 				game.Send("1P\t1P_Dev:0:Ang:700");
 				Assert.True(player.position.x > x);
 				Assert.True(BOW_GameProcess.FireDirVal > 0);
@@ -295,6 +297,7 @@ public class GameTests
 			game.Key("Enter");
 			game.Frames(1);
 			Assert.True(Lane.Active("Bowling_UI_Select the challenge failed"));
+			Assert.True(Lane.Active("Congratulations on getting"));
 			Assert.False(Lane.Active("Bowling_UI_Select a successful challenge"));
 			for (int win = 1; win <= 2; win++)
 			{

@@ -89,6 +89,9 @@ public class MenuTests
 	{
 		using (Harness game = new Harness(server: true))
 		{
+			// as earlier spare and challenge games left them: the tutorial is still a plain game
+			BOW_GameProcess.GameMode = 2;
+			BOW_GameProcess.ChallengeScore = 100;
 			StartOnline(game, "BOW_MainMenu");
 			Press(game, "Enter", "Enter");
 			Assert.Equal("BOW_GameAndroid", game.Scene);

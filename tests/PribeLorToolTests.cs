@@ -50,10 +50,10 @@ public class PribeLorToolTests
 	}
 
 	[Fact]
-	public void RunsBackwardsAndStartsFromItsStartValue()
+	public void RunsBackwardsFromItsStartValueAndWaitsForPlay()
 	{
 		Host.Reset();
-		PribeLorTool backwards = null, offset = null, tooLong = null;
+		PribeLorTool backwards = null, offset = null, tooLong = null, waiting = null;
 		Host.RegisterScene("PribeLorToolWrapScene", () =>
 		{
 			backwards = Place("backwards", 4);
@@ -63,7 +63,10 @@ public class PribeLorToolTests
 			// A curve longer than its play time never runs.
 			tooLong = Place("tooLong", 4);
 			tooLong.mCurve = new AnimationCurve(new Keyframe(0, 0, 1, 1), new Keyframe(3, 3, 1, 1));
-			foreach (PribeLorTool tool in new[] { backwards, offset, tooLong })
+			// Without auto-play it waits for Play.
+			waiting = Place("waiting", 4);
+			waiting.mAutoPlay = false;
+			foreach (PribeLorTool tool in new[] { backwards, offset, tooLong, waiting })
 			{
 				tool.mMovePositionY = true;
 			}
@@ -75,5 +78,9 @@ public class PribeLorToolTests
 		Assert.Equal(3, backwards.transform.localPosition.y, 3);
 		Assert.Equal(1.5f, offset.transform.localPosition.y, 3);
 		Assert.Equal(0, tooLong.transform.localPosition.y, 3);
+		Assert.Equal(0, waiting.transform.localPosition.y, 3);
+		waiting.Play();
+		Host.Step();
+		Assert.True(waiting.transform.localPosition.y > 0);
 	}
 }

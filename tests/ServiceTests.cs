@@ -35,14 +35,18 @@ public class ServiceTests
 		using (Harness game = new Harness(server: true))
 		{
 			game.Server.SetMessage(1, "board.png", Picture, "SwitchGame\t42");
-			game.Platform.SwitchResult = -3;
+			game.Platform.SwitchResult = 7;
 			game.Load("BOW_MainMenu");
 			game.Until(() => DYMsgManager.IsEnable);
 			game.Frames(0.1f);
 			Assert.Contains(Host.Drawn, drawn => drawn.Texture == DYMsgDownload.MsgTexture);
-			// X: the command goes to the platform, whose -3 shows the warning over the board
+			// X: the command goes to the platform; an answer the game does not know leaves the
+			// board taking input, and the platform's -3 shows the warning over the board
 			game.Key("X");
 			Assert.NotNull(game.Platform.WaitFor(line => line == "1P\tSwitchGame\t42", 2000));
+			game.Until(() => !DYMsgManager.WaitSwitchGame);
+			game.Platform.SwitchResult = -3;
+			game.Key("X");
 			game.Until(() => game.Drawn().Contains("ServerMessage/DialogBg001"));
 			Assert.Null(MAchivementUIManager.Instance().mUI);
 			game.Key("Back");

@@ -262,14 +262,15 @@ public class BOW_BallTrail : MonoBehaviour
             Vector3 position = transform.position;
 
             float last = 0;
-            if (animationIncrement == 0) {
-                animationIncrement = deltaTime;
+            float increment = animationIncrement;
+            if (increment == 0) {
+                increment = deltaTime;
             }
 
-            // Steps through the frame at animationIncrement, e.g. 0.003 s over 0.033 s gives 11
+            // Steps through the frame at the increment, e.g. 0.003 s over 0.033 s gives 11
             // samples, each with an interpolated pose and timestamp.
             while(last < deltaTime) {
-                last += animationIncrement;
+                last += increment;
 
                 float time = last / deltaTime;
 

@@ -54,7 +54,7 @@ public class BOW_ChallengeResMenuProcess : MonoBehaviour {
 			
 			playMenuAnim(loseObj.transform, "Bowling_UI_Select the challenge failed", menuAnimSpeed, false, WrapMode.Once);
 			
-			setMenuActive(false);
+			setMenuActive(true);
 		}
 		
 		// The icon comes from iconTexture[index], so index must lie within that array.

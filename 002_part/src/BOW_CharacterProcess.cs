@@ -130,7 +130,7 @@ public class BOW_CharacterProcess : MonoBehaviour {
 	
 	private void onMenuMove(int row)
 	{
-		if (Time.time < lastMoveTime)
+		if (Time.time < lastMoveTime || is1P_OK)
 		{
 			return;
 		}
@@ -164,6 +164,10 @@ public class BOW_CharacterProcess : MonoBehaviour {
 	
 	private void onMenuMove2P(int row)
 	{
+		if (is2P_OK)
+		{
+			return;
+		}
 		BOW_SoundProcess.PlaySound("MenuMove");		
 		if (menuList2P.Count == 0)
 		{

@@ -1,5 +1,6 @@
 using UnityEngine;
 using System.Collections;
+using System.Text.RegularExpressions;
 
 public enum BOW_GameState {
     None,
@@ -1176,15 +1177,15 @@ public class BOW_GameProcess : MonoBehaviour {
 				string[] sTemp2 = sNow.Split(":"[0]);
 				string rotateStr = sTemp2[1];
 				string forceStr = sTemp2[2];
-				string dfaccuracyStr = sTemp2[3];
+				string dfaccuracyStr = Regex.Match(sTemp2[3], "^-?\\d+").Value;
 
-				int rotateVal = 1;
-				int forceVal = 500;
-                int dfaccuracyVal = 5000;
+				int rotateVal;
+				int forceVal;
+                int dfaccuracyVal;
 
-				int.TryParse(rotateStr, out rotateVal);
-				int.TryParse(forceStr, out forceVal);
-				int.TryParse(dfaccuracyStr, out dfaccuracyVal);
+				if (!int.TryParse(rotateStr, out rotateVal)) rotateVal = 1;
+				if (!int.TryParse(forceStr, out forceVal)) forceVal = 500;
+				if (!int.TryParse(dfaccuracyStr, out dfaccuracyVal)) dfaccuracyVal = 5000;
                 
 
                 // 旋转值
@@ -1296,7 +1297,7 @@ public class BOW_GameProcess : MonoBehaviour {
 		if (sTemp.IndexOf(":Ang:") >= 0)
 		{
 			int index = sTemp.IndexOf(":Ang:");
-        	string idStr = sTemp.Substring(index + 5, sTemp.Length - 5 - index);
+        	string idStr = Regex.Match(sTemp.Substring(index + 5), "^-?\\d+").Value;
 			int angle = int.Parse(idStr);
 			if(angle > 1000) 
 				angle = 1000;

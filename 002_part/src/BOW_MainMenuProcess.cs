@@ -53,6 +53,8 @@ public class BOW_MainMenuProcess : MonoBehaviour {
         BOW_GlobalProcess.ClearFifoMessage();
         BOW_LoadingProcess.LoadingClear();
         BOW_GameProcess.IsSingleMode = true;
+        BOW_GameProcess.GameMode = 1;
+        BOW_GameProcess.ChallengeScore = 0;
         BOW_GlobalProcess.g_IsTeachMode = false;
 
         BOW_SoundProcess.StopSound("voc_guide_content");

@@ -119,7 +119,8 @@ public class BOW_ServerProcess : MonoBehaviour
                 if (Datas.Length > 4)
                     sOwnItem = Datas[4];
             }
-            SetItemData(sItemData, sOwnItem);//transfer item
+            if (sItemData != string.Empty || sOwnItem != string.Empty)
+                SetItemData(sItemData, sOwnItem);//transfer item
             /////Token Error
             if (ServerResult == enumServerResult.Error && ErrorID == 118)
             {
@@ -159,7 +160,7 @@ public class BOW_ServerProcess : MonoBehaviour
                 {
                     continue;
                 }
-                if (IsReg)
+                if (!IsReg)
                 {
                     ServerResult = enumServerResult.Error;
                     ErrorID = 2;

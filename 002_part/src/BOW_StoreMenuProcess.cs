@@ -793,6 +793,12 @@ public class BOW_StoreMenuProcess : MonoBehaviour {
 				}
 				else {
 					
+					if( isSecondMenu ) {
+						
+						changeFirstMenu();
+						
+					}
+					
 					if( curHilightMenu != hitMenu ) {
 						
 						moveToMenu(hitMenu);

@@ -212,7 +212,11 @@ public class BOW_TeachMenuProcess : MonoBehaviour
 			BOW_SoundProcess.PlaySound("MenuSelect");
 		}
 		storyIndex++;
-		if(GetTeachLogic()==0)
+		if(storyIndex>=BOW_TeachTextData.g_TeachTxt.Count)
+		{
+			// past the last text: no logic to follow, EndStory below
+		}
+		else if(GetTeachLogic()==0)
 		{
 			int nextLogic=(int)BOW_TeachTextData.g_TeachLogic[storyIndex+1];
 			if(nextLogic==1)

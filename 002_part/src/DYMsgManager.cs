@@ -100,6 +100,7 @@ public class DYMsgManager : MonoBehaviour
                 if (mWaitSwitchResultTime > 2)
                 {
                     IsSwitchGame = false;
+                    WaitSwitchGame = false;
                     mWaitSwitchResultTime = 0;
                 }
                 return;
@@ -132,9 +133,11 @@ public class DYMsgManager : MonoBehaviour
 			}else 
 			{
 				mShowText = tResult.ToString();
+				BOW_GameFifo.sSwitchGameResultMessage = string.Empty;
 			}
 
             IsSwitchGame = false;
+            WaitSwitchGame = false;
         }
     }
 

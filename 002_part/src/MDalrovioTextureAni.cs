@@ -91,7 +91,7 @@ public class MDalrovioTextureAni : MonoBehaviour
         mMaterial.color = new Color32(255, 255, 255, iAlpha);
     }
 
-    private void OnDestory()
+    private void OnDestroy()
     {
         mTextEvenAy = null;
     }

@@ -60,7 +60,7 @@ public class PribeLorTool : MonoBehaviour
         {
             mCanRun = 0;
         }
-        mRun = true;
+        mRun = mAutoPlay;
     }
 
     // Update is called once per frame

@@ -314,9 +314,10 @@ public class GameTests
 				Assert.Equal(win == 1, Lane.Active("Bowling_UI_Select a successful challenge"));
 				Assert.False(Lane.Active("Bowling_UI_Select the challenge failed"));
 				Assert.Equal(1, BOW_GlobalProcess.g_ChallengeVal[0]);
+				// the reward ball arrives from the server before the next game starts
+				game.Until(() => BOW_GlobalProcess.g_BallVal[15] == 1);
 			}
-			game.Until(() => game.Server.Owns(game.Platform.UserId, "B15"));
-			Assert.Equal(1, BOW_GlobalProcess.g_BallVal[15]);
+			Assert.True(game.Server.Owns(game.Platform.UserId, "B15"));
 		}
 	}
 

@@ -165,8 +165,12 @@ public class MenuTests
 			Assert.Equal(600, BOW_GlobalProcess.g_Money);
 			Press(game, "Right", "Right", "Enter");
 			Assert.Equal("BOW_ModeBuyMenu", game.Scene);
-			Press(game, "Enter");
+			// an expired token keeps the purchase pending a while: Back meanwhile is ignored
+			game.Server.ExpireToken(BOW_GameFifo.Token);
+			game.Key("Enter");
+			game.Key("Back");
 			Wait(game, "BOW_ModeMenu");
+			Assert.Contains("1P\tRefreshToken", game.Platform.Received);
 			Assert.Equal(1, BOW_GlobalProcess.g_ModeLock1a);
 			Assert.Equal(300, BOW_GlobalProcess.g_Money);
 			Assert.True(game.Server.Owns("user01", "A01"));
@@ -341,7 +345,9 @@ public class MenuTests
 			StartOnline(game, "BOW_StoreMenu");
 			Press(game, "Right", "Right", "Enter");
 			Assert.Equal("BOW_BallBuyMenu", game.Scene);
-			Press(game, "Enter");
+			game.Server.ExpireToken(BOW_GameFifo.Token);
+			game.Key("Enter");
+			game.Key("Back");
 			Wait(game, "BOW_StoreMenu");
 			Assert.Equal(1, BOW_GlobalProcess.g_BallVal[2]);
 			Assert.Equal(100, BOW_GlobalProcess.g_Money);

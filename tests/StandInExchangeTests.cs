@@ -43,24 +43,6 @@ public class StandInExchangeTests
 	}
 
 	[Fact]
-	public void BuyIsRetriedAfterATokenRefresh()
-	{
-		using (Harness game = new Harness(server: true))
-		{
-			string user = game.Platform.UserId;
-			game.Server.GiveMoney(user, 150);
-			game.Load("BOW_MainMenu");
-			game.Until(() => BOW_ServerProcess.RecDataOk);
-			game.Server.ExpireToken(BOW_GameFifo.Token);
-			Assert.Equal(enumServerResult.Succeed, Buy(game, 1, 2));
-			Assert.Contains("1P\tRefreshToken", game.Platform.Received);
-			Assert.Equal(50, BOW_GlobalProcess.g_Money);
-			Assert.True(game.Server.Owns(user, "B02"));
-			Assert.Empty(Harness.Problems());
-		}
-	}
-
-	[Fact]
 	public void UserInfoParsedIntoPricesAndOwnedItems()
 	{
 		using (Harness game = new Harness(server: true))

@@ -229,6 +229,7 @@ public class BOW_BallBuyMenuProcess : MonoBehaviour
 	
 	void onMenuEsc()
 	{
+		if(BOW_ServerProcess.IsConnecting) return;
 		BOW_SoundProcess.PlaySound("MenuSelect");
 
 		nextSceneName="BOW_StoreMenu";

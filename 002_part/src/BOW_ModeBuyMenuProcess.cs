@@ -245,6 +245,10 @@ public class BOW_ModeBuyMenuProcess : MonoBehaviour
 
     void onMenuEsc()
     {
+        // Leaving would end the pending purchase's coroutine with IsConnecting still set.
+        if (BOW_ServerProcess.IsConnecting)
+            return;
+
 		BOW_SoundProcess.PlaySound("MenuSelect");
 		nextSceneName = "BOW_ModeMenu";
     }

@@ -1,4 +1,4 @@
-// J26: the components a scene places on its objects, each placed the way a scene would (its
+// The components a scene places on its objects, each placed the way a scene would (its
 // fields set) and stepped frame by frame; the two menus run from the start's scene table.
 using System.Collections.Generic;
 using UnityEngine;

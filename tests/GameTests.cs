@@ -88,7 +88,7 @@ static class Lane
 
 public class GameTests
 {
-	// J14: loading, the show (Back skips it once under way), move/turn/aim/throw from the phone and
+	// Loading, the show (Back skips it once under way), move/turn/aim/throw from the phone and
 	// the keyboard, scoring, results, best score and rank saved, end menu restart.
 	[Fact]
 	public void NormalGameFromLoadingToTheEndMenu()
@@ -196,7 +196,7 @@ public class GameTests
 		}
 	}
 
-	// J15: two players alternate frames, each with their own hand and ball; the winner is cheered;
+	// Two players alternate frames, each with their own hand and ball; the winner is cheered;
 	// the end menu leaves to the main menu.
 	[Fact]
 	public void DoubleGameAlternatesAndCheersTheWinner()
@@ -235,7 +235,7 @@ public class GameTests
 		}
 	}
 
-	// J16: each round starts from its layout, one ball, ten points a cleared layout.
+	// Each round starts from its layout, one ball, ten points a cleared layout.
 	[Fact]
 	public void SpareModeScoresClearedLayouts()
 	{
@@ -263,7 +263,7 @@ public class GameTests
 		}
 	}
 
-	// J17: ten rounds of one ball on a full rack, ten points a strike.
+	// Ten rounds of one ball on a full rack, ten points a strike.
 	[Fact]
 	public void StrikeModeScoresStrikes()
 	{
@@ -281,7 +281,7 @@ public class GameTests
 		}
 	}
 
-	// J18: a loss shows failure; the first win earns the reward ball through the server and shows
+	// A loss shows failure; the first win earns the reward ball through the server and shows
 	// success; a second win earns nothing new. Each game restarts from the end menu.
 	[Fact]
 	public void ChallengeRewardsTheFirstWinOnly()
@@ -321,7 +321,7 @@ public class GameTests
 		}
 	}
 
-	// J19: Back pauses (time stops), continue resumes, restart reloads, main menu leaves.
+	// Back pauses (time stops), continue resumes, restart reloads, main menu leaves.
 	[Fact]
 	public void PauseContinuesRestartsOrLeaves()
 	{
@@ -354,7 +354,7 @@ public class GameTests
 		}
 	}
 
-	// J20: a phone that stops being ready pauses the game and shows the connect screen with its QR
+	// A phone that stops being ready pauses the game and shows the connect screen with its QR
 	// code; Enter exits for 1P, returns to the main menu for 2P.
 	[Fact]
 	public void LostPhoneShowsTheConnectScreen()

@@ -1,4 +1,4 @@
-// Issue 3: the project's own classes as the scripts use them: the top five and the best score
+// The project's own classes as the scripts use them: the top five and the best score
 // kept across runs.
 using Xunit;
 

@@ -1,4 +1,4 @@
-// The menu jobs J1–J13, driven as a player does: controller lines through the platform stand-in,
+// The menus, driven as a player does: controller lines through the platform stand-in,
 // stepped frames, the start's scene table; the server stand-in where money and buying come in.
 using System.IO;
 using UnityEngine;

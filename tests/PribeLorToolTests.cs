@@ -1,4 +1,4 @@
-// J26: PribeLorTool, placed in a scene with its fields set, drives its own transform along its
+// PribeLorTool, placed in a scene with its fields set, drives its own transform along its
 // curve frame by frame: position, scale or rotation, either way.
 using UnityEngine;
 using Xunit;

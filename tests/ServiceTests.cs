@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using UnityEngine;
 using Xunit;
 
-// J21–J25: user info, message board, achievements, debug overlay, sound.
+// User info, message board, achievements, debug overlay, sound.
 public class ServiceTests
 {
 	// A 1x1 PNG: what the message server serves as the board's picture.
@@ -11,7 +11,7 @@ public class ServiceTests
 		"iVBORw0KGgoAAAANSUhEUgAAAAEAAAABCAYAAAAfFcSJAAAADUlEQVR42mNk+M9QDwADhgGAWjR9awAAAABJRU5ErkJggg==");
 
 	[Fact]
-	public void J21_UserInfoAtStartRefreshesAnExpiredToken()
+	public void UserInfoAtStartRefreshesAnExpiredToken()
 	{
 		using (Harness game = new Harness(server: true))
 		{
@@ -30,7 +30,7 @@ public class ServiceTests
 	}
 
 	[Fact]
-	public void J22_MessageBoardShowsSendsItsCommandAndCloses()
+	public void MessageBoardShowsSendsItsCommandAndCloses()
 	{
 		using (Harness game = new Harness(server: true))
 		{
@@ -66,7 +66,7 @@ public class ServiceTests
 	}
 
 	[Fact]
-	public void J23_AchievementsNotedOnceAndTheirListPages()
+	public void AchievementsNotedOnceAndTheirListPages()
 	{
 		using (Harness game = new Harness())
 		{
@@ -99,7 +99,7 @@ public class ServiceTests
 	}
 
 	[Fact]
-	public void J24_DebugOverlayHintsWaitingLogFpsAndResetRecord()
+	public void DebugOverlayHintsWaitingLogFpsAndResetRecord()
 	{
 		Example.Scenes.ShowDebug = true;
 		try
@@ -136,7 +136,7 @@ public class ServiceTests
 	}
 
 	[Fact]
-	public void J25_MusicSoundsStopByNameAndTheMusicVolume()
+	public void MusicSoundsStopByNameAndTheMusicVolume()
 	{
 		List<string> heard = new List<string>();
 		Action<string> hear = what => heard.Add(what);

@@ -21,12 +21,12 @@ public class BOW_TeachMenuProcess : MonoBehaviour
 	
 	public bool isTeachPlay=false;
 	
-	private int throwNum=0;
+	private int succeedNum=0;
 	
-	private Vector3 upPos1=Vector3.zero;
-	private Vector3 downPos1=Vector3.zero;
-	private Vector3 upPos2=Vector3.zero;
-	private Vector3 downPos2=Vector3.zero;
+	private Vector3 handUpPos=Vector3.zero;
+	private Vector3 handDownPos=Vector3.zero;
+	private Vector3 modelUpPos=Vector3.zero;
+	private Vector3 modelDownPos=Vector3.zero;
 	
 	private int strIndex=0;
 	private int strLength=0;
@@ -55,13 +55,13 @@ public class BOW_TeachMenuProcess : MonoBehaviour
 			teachModel.animation.CrossFade("hold_left");
 			handModel2.SetActiveRecursively(false);
 		}
-		downPos1=handModel.transform.position;
+		handDownPos=handModel.transform.position;
 		handModel.transform.Translate(Vector3.up*100f);
-		upPos1=handModel.transform.position;
+		handUpPos=handModel.transform.position;
 		
-		downPos2=teachModel.transform.position;
+		modelDownPos=teachModel.transform.position;
 		teachModel.transform.Translate(Vector3.up*100f);
-		upPos2=teachModel.transform.position;
+		modelUpPos=teachModel.transform.position;
 		teachModel.transform.Translate(-Vector3.up*100f);
 		
 		handModel.animation.CrossFade("Take 001");
@@ -75,7 +75,7 @@ public class BOW_TeachMenuProcess : MonoBehaviour
 	
 	public void  AddSucceedNum()
 	{
-		throwNum++;
+		succeedNum++;
 	}
 	
 	
@@ -100,7 +100,7 @@ public class BOW_TeachMenuProcess : MonoBehaviour
 	
 	public int GetSucceedNum()
 	{
-		return throwNum;
+		return succeedNum;
 	}
 	
 	public void StartTeach()
@@ -121,8 +121,7 @@ public class BOW_TeachMenuProcess : MonoBehaviour
 	
 	public int GetTeachLogic()
 	{
-		int logic =(int)BOW_TeachTextData.g_TeachLogic[storyIndex];
-		return logic;
+		return (int)BOW_TeachTextData.g_TeachLogic[storyIndex];
 	}
 	
 	public void ResetTeachText()
@@ -221,14 +220,14 @@ public class BOW_TeachMenuProcess : MonoBehaviour
 			int nextLogic=(int)BOW_TeachTextData.g_TeachLogic[storyIndex+1];
 			if(nextLogic==1)
 			{
-				handModel.transform.position=downPos1;
-				teachModel.transform.position=upPos2;
+				handModel.transform.position=handDownPos;
+				teachModel.transform.position=modelUpPos;
 			}
 		}
 		else if(GetTeachLogic()==1)
 		{
-			handModel.transform.position=upPos1;
-			teachModel.transform.position=downPos2;
+			handModel.transform.position=handUpPos;
+			teachModel.transform.position=modelDownPos;
 		}
 		else if(GetTeachLogic()==3)
 		{

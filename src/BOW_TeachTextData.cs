@@ -52,15 +52,15 @@ Great!做得真好!
 		}
 		g_TeachTxt.Clear();
 		
-		string[] txttmp = txt.Split('\n');
-		for(int i=0;i<txttmp.Length;i++)
+		string[] lines = txt.Split('\n');
+		for(int i=0;i<lines.Length;i++)
 		{
-			string tmp = txttmp[i].Trim();
-			tmp = tmp.Replace("\r",string.Empty);
-			tmp = tmp.Replace(@"\t","\t");
-			tmp = tmp.Replace(@"\n","\n");
-			if(tmp == string.Empty) continue;
-			g_TeachTxt.Add(tmp);
+			string line = lines[i].Trim();
+			line = line.Replace("\r",string.Empty);
+			line = line.Replace(@"\t","\t");
+			line = line.Replace(@"\n","\n");
+			if(line == string.Empty) continue;
+			g_TeachTxt.Add(line);
 		}
 	
 		g_TeachLogic.Clear();

@@ -14,7 +14,7 @@ public class BOW_Hand2PMenuProcess : MonoBehaviour
 	private float moveDelayTime;
 	private GameObject curHilightMenu;
 	
-	private int leftIndex = 1;
+	private int handFrame = 1;
 	private int rightIndex = 1;
 
 	private Transform curAnimMenu;
@@ -73,12 +73,12 @@ public class BOW_Hand2PMenuProcess : MonoBehaviour
 			return;
 		}
 
-		leftIndex = (int)Mathf.PingPong(Time.time * 10, 5) + 1;
-		leftIndex = Mathf.Clamp(leftIndex, 1, 5);
+		handFrame = (int)Mathf.PingPong(Time.time * 10, 5) + 1;
+		handFrame = Mathf.Clamp(handFrame, 1, 5);
 
 		if(activeHand)
 		{
-			activeHand.renderer.material.mainTexture = BOW_GUIProcess.GetPicture("hand" + leftIndex);
+			activeHand.renderer.material.mainTexture = BOW_GUIProcess.GetPicture("hand" + handFrame);
 		}
 		
 		if(BOW_GlobalProcess.g_UseTouchMenu)
@@ -120,10 +120,10 @@ public class BOW_Hand2PMenuProcess : MonoBehaviour
 		}
 		
 		int dir = row % menuList.Count;
-		int inx = menuIndex + dir;
-		if(inx < 0) menuIndex += (dir + menuList.Count);
-		else if(inx > menuList.Count - 1) menuIndex += (dir - menuList.Count);
-		else menuIndex = inx;
+		int newIndex = menuIndex + dir;
+		if(newIndex < 0) menuIndex += (dir + menuList.Count);
+		else if(newIndex > menuList.Count - 1) menuIndex += (dir - menuList.Count);
+		else menuIndex = newIndex;
 		
 		GameObject menu = menuList[menuIndex] as GameObject;
 		notifyMenuState(curHilightMenu, BOW_MenuState.DisActive, 0);

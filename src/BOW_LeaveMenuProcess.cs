@@ -20,7 +20,7 @@ public class BOW_LeaveMenuProcess : MonoBehaviour
 	private string curAnimName = string.Empty;
 	private float menuAnimSpeed = 1.0f;
 
-	GameObject menusize ;
+	GameObject leaveTitle ;
 
 	
 	//--------------------------------------------
@@ -40,13 +40,13 @@ public class BOW_LeaveMenuProcess : MonoBehaviour
 		BOW_GlobalProcess.SetFifoScene(2, 1);
 		BOW_GlobalProcess.ClearFifoMessage();
 		BOW_LoadingProcess.LoadingClear();
-		menusize=GameObject.Find("Are you sure to leave the game");
+		leaveTitle=GameObject.Find("Are you sure to leave the game");
 
 		if(BOW_GlobalProcess.g_Language==1){
-			menusize.transform.localScale = new Vector3(transform.localScale.x * -2.1f, transform.localScale.y * 1f, transform.localScale.z * 0.4f);
+			leaveTitle.transform.localScale = new Vector3(transform.localScale.x * -2.1f, transform.localScale.y * 1f, transform.localScale.z * 0.4f);
 		}
 		else if(BOW_GlobalProcess.g_Language==2){
-			menusize.transform.localScale = new Vector3(transform.localScale.x * -2.9f, transform.localScale.y * 1f, transform.localScale.z * 0.9f);
+			leaveTitle.transform.localScale = new Vector3(transform.localScale.x * -2.9f, transform.localScale.y * 1f, transform.localScale.z * 0.9f);
 		}
 
 		playMenuAnim(menuRoot, "Bowling_UI_Are you sure to quit the game", menuAnimSpeed, false, WrapMode.Once);
@@ -110,10 +110,10 @@ public class BOW_LeaveMenuProcess : MonoBehaviour
 		}
 		
 		int dir = row % menuList.Count;
-		int inx = menuIndex + dir;
-		if(inx < 0) menuIndex += (dir + menuList.Count);
-		else if(inx > menuList.Count - 1) menuIndex += (dir - menuList.Count);
-		else menuIndex = inx;
+		int newIndex = menuIndex + dir;
+		if(newIndex < 0) menuIndex += (dir + menuList.Count);
+		else if(newIndex > menuList.Count - 1) menuIndex += (dir - menuList.Count);
+		else menuIndex = newIndex;
 		
 		GameObject menu = menuList[menuIndex] as GameObject;
 		notifyMenuState(curHilightMenu, BOW_MenuState.DisActive, 0);
@@ -124,9 +124,7 @@ public class BOW_LeaveMenuProcess : MonoBehaviour
 	//-------
 	void notifyMenuState(GameObject hitMenu, BOW_MenuState state, int index)
 	{
-		BOW_MenuObject obj = hitMenu.GetComponent<BOW_MenuObject>();
-		
-		obj.setMenuState(state, index);
+		hitMenu.GetComponent<BOW_MenuObject>().setMenuState(state, index);
 	}
 	//-------
 	void moveToMenu(GameObject menu)

@@ -157,9 +157,9 @@ public class BOW_MainMenuProcess : MonoBehaviour {
             if (menuIndex == i)
                 continue;
 
-			GameObject hilight = menuList[i] as GameObject;
+			GameObject listMenu = menuList[i] as GameObject;
 
-			if (hilight == menu)
+			if (listMenu == menu)
             {
 				// The offset i - menuIndex always lands inside the list, so onMenuMove puts the
 				// highlight exactly on i, with its sound and throttle. Objects that are not in the
@@ -240,12 +240,12 @@ public class BOW_MainMenuProcess : MonoBehaviour {
     {
         // A message may hold several key events, and each check is a substring search such as
         // "Left:Down".
-        string state = BOW_GlobalProcess.GetFifoMsg(true);
-        if(!string.IsNullOrEmpty(state)) 
+        string msg = BOW_GlobalProcess.GetFifoMsg(true);
+        if(!string.IsNullOrEmpty(msg)) 
         {
             if (DYMsgManager.IsEnable)
             {
-                DYMsgManager.Me.DYMsgUpdate(state);
+                DYMsgManager.Me.DYMsgUpdate(msg);
                 return;
             }
 
@@ -253,7 +253,7 @@ public class BOW_MainMenuProcess : MonoBehaviour {
             {
                 // X is tested outside the chain below, so the same message can open the
                 // achievement list and still move or select on the menu.
-                if (state.IndexOf("X:Down") >= 0)
+                if (msg.IndexOf("X:Down") >= 0)
                 {
                     MAchivementUIManager.Instance().OpenListUI();
                 }
@@ -261,46 +261,46 @@ public class BOW_MainMenuProcess : MonoBehaviour {
 
                 // Left and Up both step back, and Right and Down both step forward. Only the first
                 // matching key in this chain acts.
-                if (state.IndexOf("Left:Down") >= 0)
+                if (msg.IndexOf("Left:Down") >= 0)
                 {
                     onMenuMove(-1);
                 }
-                else if (state.IndexOf("Right:Down") >= 0)
+                else if (msg.IndexOf("Right:Down") >= 0)
                 {
                     onMenuMove(1);
                 }
-                else if (state.IndexOf("Up:Down") >= 0)
+                else if (msg.IndexOf("Up:Down") >= 0)
                 {
                     onMenuMove(-1);
                 }
-                else if (state.IndexOf("Down:Down") >= 0)
+                else if (msg.IndexOf("Down:Down") >= 0)
                 {
                     onMenuMove(1);
                 }
-                else if (state.IndexOf("Back:Down") >= 0)
+                else if (msg.IndexOf("Back:Down") >= 0)
                 {
                     onMenuEsc();
                 }
-                else if (state.IndexOf("Enter:Down") >= 0)
+                else if (msg.IndexOf("Enter:Down") >= 0)
                 {
                     onMenuSelect();
                 }
             }
             else if(MAchivementUIManager.Instance().mUI != null && DYMsgManager.IsEnable==false)
             {
-                if (state.IndexOf("Up:Down") >= 0)
+                if (msg.IndexOf("Up:Down") >= 0)
                 {
                     MAchivementUIManager.Instance().ToPageGO(1);
                 }
-                else if (state.IndexOf("Down:Down") >= 0)
+                else if (msg.IndexOf("Down:Down") >= 0)
                 {
                     MAchivementUIManager.Instance().ToPageGO(-1);
                 }
-                else if (state.IndexOf("Back:Down") >= 0)
+                else if (msg.IndexOf("Back:Down") >= 0)
                 {
                     MAchivementUIManager.Instance().CloseListUI();
                 }
-                else if (state.IndexOf("X:Down") >= 0)
+                else if (msg.IndexOf("X:Down") >= 0)
                 {
                     DYMsgManager.Show();
                 }

@@ -112,11 +112,11 @@ public class BOW_Character2PMenuProcess : MonoBehaviour {
 		} else {
 			menuIndex = newIndex;
 		}
-		GameObject hitMenu = menuList[menuIndex] as GameObject;
+		GameObject nextMenu = menuList[menuIndex] as GameObject;
 				
 		notifyMenuState(curHilightMenu, BOW_MenuState.DisActive, 0);
-		notifyMenuState(hitMenu, BOW_MenuState.Active, 0);
-		curHilightMenu = hitMenu;
+		notifyMenuState(nextMenu, BOW_MenuState.Active, 0);
+		curHilightMenu = nextMenu;
 	}
 	
 	private void notifyMenuState( GameObject hitMenu, BOW_MenuState state, int index) {
@@ -137,8 +137,8 @@ public class BOW_Character2PMenuProcess : MonoBehaviour {
 			if( menuIndex == i) {
 				continue;
 			}
-			GameObject hitMenu = menuList[i] as GameObject;
-			if( hitMenu == menu) {
+			GameObject listMenu = menuList[i] as GameObject;
+			if( listMenu == menu) {
 				onMenuMove(i - menuIndex);
 				return;
 			}
@@ -183,10 +183,10 @@ public class BOW_Character2PMenuProcess : MonoBehaviour {
 			} else {
 				animState.time = 0f;
 			}
-			float ratio = Mathf.Abs(animState.speed);
+			float absSpeed = Mathf.Abs(animState.speed);
 			curAnimMenu = menu;
 			curAnimName = animName;
-			curAnimTime = animState.length / ratio;
+			curAnimTime = animState.length / absSpeed;
 			if( mid) {
 				animState.time = animState.length / 2f;
 				curAnimTime /= 2f;

@@ -334,7 +334,7 @@ public class BOW_CharacterProcess : MonoBehaviour {
 			return;
 		}
 		
-		AnimationState _state = (menu.animation as Animation)[animName] as AnimationState;
+		AnimationState _state = menu.animation[animName];
 		if (_state)
 		{
 			_state.speed = speed;
@@ -366,8 +366,7 @@ public class BOW_CharacterProcess : MonoBehaviour {
 	
 	private void updateUIAnim()
 	{	
-		Animation _anim = curAnimMenu.animation as Animation;		
-		if (!_anim.IsPlaying(curAnimName))
+		if (!curAnimMenu.animation.IsPlaying(curAnimName))
 		{				
 			curAnimName = string.Empty;
 			curAnimTime = 0;

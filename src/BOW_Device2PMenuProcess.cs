@@ -225,7 +225,7 @@ public class BOW_Device2PMenuProcess : MonoBehaviour {
 			return;
 		}
 		
-		AnimationState _state = (menu.animation as Animation)[animName] as AnimationState;
+		AnimationState _state = menu.animation[animName];
 		if (_state)
 		{
 			_state.speed = speed;
@@ -257,8 +257,7 @@ public class BOW_Device2PMenuProcess : MonoBehaviour {
 	
 	private void updateUIAnim()
 	{	
-		Animation _anim = curAnimMenu.animation as Animation;		
-		if (!_anim.IsPlaying(curAnimName))
+		if (!curAnimMenu.animation.IsPlaying(curAnimName))
 		{				
 			curAnimName = string.Empty;
 			curAnimTime = 0;

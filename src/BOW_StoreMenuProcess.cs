@@ -48,7 +48,7 @@ public class BOW_StoreMenuProcess : MonoBehaviour {
 	
 
 	
-	private int totalSecond = 2;
+	private int secondMenuCount = 2;
 	
 	private GameObject prewBall;
 	private GameObject viewBall;
@@ -198,14 +198,14 @@ public class BOW_StoreMenuProcess : MonoBehaviour {
 		startButtonMenu.renderer.enabled = false;
 		startButtonMenu.collider.enabled = false;
 		
-		totalSecond = 2;
+		secondMenuCount = 2;
 		
 		if( BOW_GlobalProcess.g_StoreType == 1 && BOW_GameProcess.IsSingleMode ) {
 			
 			startButtonMenu.renderer.enabled = true;
 			startButtonMenu.collider.enabled = true;
 			
-			totalSecond = 3;
+			secondMenuCount = 3;
 			
 			changeSecondMenu();
 			
@@ -216,7 +216,7 @@ public class BOW_StoreMenuProcess : MonoBehaviour {
 			startButtonMenu.renderer.enabled = true;
 			startButtonMenu.collider.enabled = true;
 			
-			totalSecond = 3;
+			secondMenuCount = 3;
 						
 			changeSecondMenu();	
 			
@@ -546,16 +546,16 @@ public class BOW_StoreMenuProcess : MonoBehaviour {
 			secondMenuIndex += row;
 			
 			if( secondMenuIndex < 0 )
-				secondMenuIndex = totalSecond-1;
+				secondMenuIndex = secondMenuCount-1;
 			
-			if( secondMenuIndex >= totalSecond )
+			if( secondMenuIndex >= secondMenuCount )
 				secondMenuIndex = 0;
 			
 			backButtonMenu.GetComponent<BOW_MenuObject>().setMenuState(BOW_MenuState.DisActive, 0);
 			okButtonMenu.GetComponent<BOW_MenuObject>().setMenuState( BOW_MenuState.DisActive, 0 );
 			startButtonMenu.GetComponent<BOW_MenuObject>().setMenuState( BOW_MenuState.DisActive, 0 );
 			
-			if( totalSecond == 3 ) {
+			if( secondMenuCount == 3 ) {
 			
 				if( secondMenuIndex == 0 ) {
 					
@@ -638,13 +638,13 @@ public class BOW_StoreMenuProcess : MonoBehaviour {
 		
 		if( state == BOW_MenuState.Active ) {
 			
-			int move = BOW_GlobalProcess.g_StoreType;
+			int typeIndex = BOW_GlobalProcess.g_StoreType;
 			
-			if( move == 0 )
-				move = 1;
+			if( typeIndex == 0 )
+				typeIndex = 1;
 			
 			hitMenu.transform.parent.Find("1P").renderer.enabled = true;
-			hitMenu.transform.parent.Find("1P").renderer.material.mainTexture = typeTex[move];
+			hitMenu.transform.parent.Find("1P").renderer.material.mainTexture = typeTex[typeIndex];
 			
 			changeViewBall();
 			
@@ -676,11 +676,11 @@ public class BOW_StoreMenuProcess : MonoBehaviour {
 			
 			viewBall = BOW_GlobalProcess.CreatePrefabObject("BOW/Ball/Bowling_"+index.ToString("00")+"_A");
 			
-			Component [] objList = viewBall.GetComponentsInChildren<Component>();
+			Component [] ballParts = viewBall.GetComponentsInChildren<Component>();
 			
-			foreach( Component obj in objList ) {
+			foreach( Component part in ballParts ) {
 				
-				obj.gameObject.layer = prewBall.layer;
+				part.gameObject.layer = prewBall.layer;
 				
 			}
 			
@@ -957,7 +957,7 @@ public class BOW_StoreMenuProcess : MonoBehaviour {
 		okButtonMenu.GetComponent<BOW_MenuObject>().setMenuState( BOW_MenuState.DisActive, 0 );
 		startButtonMenu.GetComponent<BOW_MenuObject>().setMenuState( BOW_MenuState.DisActive, 0 );
 		
-		if( totalSecond == 3 ) {
+		if( secondMenuCount == 3 ) {
 		
 			secondMenuIndex = 1;
 			
@@ -1026,7 +1026,7 @@ public class BOW_StoreMenuProcess : MonoBehaviour {
 		
 		if( isSecondMenu ) {
 			
-			if( totalSecond == 3 ) {
+			if( secondMenuCount == 3 ) {
 			
 				if( secondMenuIndex == 0 ) {
 					

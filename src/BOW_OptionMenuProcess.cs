@@ -550,11 +550,11 @@ public class BOW_OptionMenuProcess : MonoBehaviour
 
 	protected void onMenuSelect(GameObject menuObj)
 	{
-		GameObject resetMenu = optionMenuButton[0] as GameObject;
+		GameObject returnMenu = optionMenuButton[0] as GameObject;
 		GameObject defaultMenu = optionMenuButton[1] as GameObject;
 		GameObject doneMenu = optionMenuButton[2] as GameObject;
 
-		if(menuObj == resetMenu){
+		if(menuObj == returnMenu){
 			onMenuEsc();
 		}else if(menuObj == defaultMenu){
 			BOW_SoundProcess.PlaySound(menuSelectSound);

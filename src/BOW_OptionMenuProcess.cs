@@ -359,8 +359,8 @@ public class BOW_OptionMenuProcess : MonoBehaviour
 	{
 		curQuality += val;
 		if(curQuality < 0)
-			curQuality = 1;
-		if(curQuality > 1)
+			curQuality = (int)BOW_GlobalProcess.BOW_QUALITY.Fastest;
+		if(curQuality > (int)BOW_GlobalProcess.BOW_QUALITY.Fastest)
 			curQuality = 0;
 		
 		BOW_GlobalProcess.InitQuality();

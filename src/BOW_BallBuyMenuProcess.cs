@@ -289,12 +289,9 @@ public class BOW_BallBuyMenuProcess : MonoBehaviour
 	{
 		
 		GUI.depth=0;
-		float height=Screen.height;
-		float width=Screen.width*0.5f;
 		
 		float a = Screen.width/100f;
 		float b = Screen.height/100f;
-		float g = 0f;
 		if(BOW_GlobalProcess.g_BallMoney[BuyIndex] > 0)
 		{
 			BOW_GUIProcess.DrawNumberText(BOW_GlobalProcess.g_BallMoney[BuyIndex].ToString(), new Rect(0f, 485f, 35f, 35f), Screen.height/1000f, 0.75f);

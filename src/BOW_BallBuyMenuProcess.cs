@@ -290,14 +290,14 @@ public class BOW_BallBuyMenuProcess : MonoBehaviour
 		
 		GUI.depth=0;
 		
-		float a = Screen.width/100f;
-		float b = Screen.height/100f;
+		float widthPercent = Screen.width/100f;
+		float heightPercent = Screen.height/100f;
 		if(BOW_GlobalProcess.g_BallMoney[BuyIndex] > 0)
 		{
 			BOW_GUIProcess.DrawNumberText(BOW_GlobalProcess.g_BallMoney[BuyIndex].ToString(), new Rect(0f, 485f, 35f, 35f), Screen.height/1000f, 0.75f);
 		}
 		if(isError){
-			GUI.DrawTexture(new Rect(a*35f, b*47f, a*30f, b*6f), BOW_GUIProcess.GetLanguagePicture("text_failed"));
+			GUI.DrawTexture(new Rect(widthPercent*35f, heightPercent*47f, widthPercent*30f, heightPercent*6f), BOW_GUIProcess.GetLanguagePicture("text_failed"));
 
 			if(errorTime == 0) return;
 			errorTime -= Time.deltaTime;

@@ -400,11 +400,11 @@ public class BOW_ModeMenuProcess : MonoBehaviour {
             else
                 state.time = 0.0f;
 
-            float timeAbs = Mathf.Abs(state.speed);
+            float absSpeed = Mathf.Abs(state.speed);
 
             this.curAnimMenu = menu;
             this.curAnimName = animName;
-            this.curAnimTime = state.length / timeAbs;
+            this.curAnimTime = state.length / absSpeed;
             if (mid)
             {
                 state.time = state.length / 2.0f;

@@ -341,8 +341,7 @@ public class BOW_ModeMenuProcess : MonoBehaviour {
             return;
 
         if (BOW_GlobalProcess.IsFingerDown()) {
-            Vector3 pos = BOW_GlobalProcess.GetFingerPosition();
-            Ray ray = this.uiCamera.camera.ScreenPointToRay(pos);
+            Ray ray = this.uiCamera.camera.ScreenPointToRay(BOW_GlobalProcess.GetFingerPosition());
             RaycastHit hit;
             if (Physics.Raycast(ray, out hit, Mathf.Infinity))
 	        {

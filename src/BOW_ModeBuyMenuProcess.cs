@@ -213,31 +213,31 @@ public class BOW_ModeBuyMenuProcess : MonoBehaviour
 
     void checkFifoMenu()
     {
-        string state = BOW_GlobalProcess.GetFifoMsg(true);
+        string fifoMsg = BOW_GlobalProcess.GetFifoMsg(true);
 
         // There is no message dialog or achievement handling here. Only the first matching key
         // acts, with Left or Up stepping back and Right or Down stepping forward.
-        if (state.IndexOf("Left:Down") >= 0)
+        if (fifoMsg.IndexOf("Left:Down") >= 0)
         {
             onMenuMove(-1);
         }
-        else if (state.IndexOf("Right:Down") >= 0)
+        else if (fifoMsg.IndexOf("Right:Down") >= 0)
         {
             onMenuMove(1);
         }
-        else if (state.IndexOf("Up:Down") >= 0)
+        else if (fifoMsg.IndexOf("Up:Down") >= 0)
         {
             onMenuMove(-1);
         }
-        else if (state.IndexOf("Down:Down") >= 0)
+        else if (fifoMsg.IndexOf("Down:Down") >= 0)
         {
             onMenuMove(1);
         }
-        else if (state.IndexOf("Back:Down") >= 0)
+        else if (fifoMsg.IndexOf("Back:Down") >= 0)
         {
             onMenuEsc();
         }
-        else if (state.IndexOf("Enter:Down") >= 0)
+        else if (fifoMsg.IndexOf("Enter:Down") >= 0)
         {
             onMenuSelect();
         }

@@ -11,8 +11,8 @@ public class BOW_SignProcess : MonoBehaviour
     {
         for (int i = 0; i < this.signList.Count; i++)
         {
-            GameObject gameObject = (GameObject)this.signList[i];
-            gameObject.renderer.material.color = Color.green;
+            GameObject sign = (GameObject)this.signList[i];
+            sign.renderer.material.color = Color.green;
         }
         this.signIndex = -1;
         this.NotifyPosition(pos);
@@ -23,8 +23,8 @@ public class BOW_SignProcess : MonoBehaviour
         this.signList.Clear();
         for (int i = 1; i <= 7; i++)
         {
-            GameObject value = GameObject.Find("Bowling_Front_sight0" + i.ToString());
-            this.signList.Add(value);
+            GameObject sign = GameObject.Find("Bowling_Front_sight0" + i.ToString());
+            this.signList.Add(sign);
         }
     }
 
@@ -38,30 +38,30 @@ public class BOW_SignProcess : MonoBehaviour
         {
             pos.x -= BOW_GameProcess.BallOffset;
         }
-        float num = 90f;
-        int num2 = 0;
+        float minAngle = 90f;
+        int nearestIndex = 0;
         for (int i = 0; i < 7; i++)
         {
-            GameObject gameObject = (GameObject)this.signList[i];
-            Vector3 from = new Vector3(gameObject.transform.position.x - pos.x, 0f, gameObject.transform.position.z - pos.z);
-            Vector3 vector = Quaternion.Euler(0f, BOW_GameProcess.FireDirVal, 0f) * Vector3.back;
-            float num3 = Vector3.Angle(from, vector);
-            if (num3 < num)
+            GameObject sign = (GameObject)this.signList[i];
+            Vector3 from = new Vector3(sign.transform.position.x - pos.x, 0f, sign.transform.position.z - pos.z);
+            Vector3 fireDir = Quaternion.Euler(0f, BOW_GameProcess.FireDirVal, 0f) * Vector3.back;
+            float angle = Vector3.Angle(from, fireDir);
+            if (angle < minAngle)
             {
-                num = num3;
-                num2 = i;
+                minAngle = angle;
+                nearestIndex = i;
             }
         }
-        if (this.signIndex == -1 || this.signIndex != num2)
+        if (this.signIndex == -1 || this.signIndex != nearestIndex)
         {
             if (this.signIndex != -1)
             {
-                GameObject gameObject2 = (GameObject)this.signList[this.signIndex];
-                gameObject2.renderer.material.color = Color.green;
+                GameObject oldSign = (GameObject)this.signList[this.signIndex];
+                oldSign.renderer.material.color = Color.green;
             }
-            this.signIndex = num2;
-            GameObject gameObject3 = (GameObject)this.signList[this.signIndex];
-            gameObject3.renderer.material.color = Color.red;
+            this.signIndex = nearestIndex;
+            GameObject newSign = (GameObject)this.signList[this.signIndex];
+            newSign.renderer.material.color = Color.red;
         }
     }
 }

@@ -845,12 +845,12 @@ public class BOW_GameProcess : MonoBehaviour {
 		if (DYMsgManager.IsEnable || BOW_OffLineProcess.g_ConnectState == -1)
 			return;
 		
-		string sTemp1P = BOW_GlobalProcess.GetFifoMsg1P(true);
-		string sTemp2P = BOW_GlobalProcess.GetFifoMsg2P(true);
-		string sTemp = sTemp1P + sTemp2P;
+		string msg1P = BOW_GlobalProcess.GetFifoMsg1P(true);
+		string msg2P = BOW_GlobalProcess.GetFifoMsg2P(true);
+		string msg = msg1P + msg2P;
 		
 		// 查看返回键操作
-		if (sTemp.IndexOf("Back:Down") >= 0)
+		if (msg.IndexOf("Back:Down") >= 0)
 		{
 			if (GameStep == BOW_GameState.Show)
 			{
@@ -865,35 +865,35 @@ public class BOW_GameProcess : MonoBehaviour {
 		// 查看暂停菜单操作
 		if (IsGamePause)
 		{
-			if (sTemp.IndexOf("Enter:Down") >= 0)
+			if (msg.IndexOf("Enter:Down") >= 0)
 			{
 				menuPause.SendMessage("onMenuSelect");
 			}
-			else if (sTemp.IndexOf("Up:Down") >= 0)
+			else if (msg.IndexOf("Up:Down") >= 0)
 			{
 				menuPause.SendMessage("onMenuMove", -1);
 			}
-			else if (sTemp.IndexOf("Down:Down") >= 0)
+			else if (msg.IndexOf("Down:Down") >= 0)
 			{
 				menuPause.SendMessage("onMenuMove", 1);
 			}
-			else if (sTemp.IndexOf("Left:Down") >= 0)
+			else if (msg.IndexOf("Left:Down") >= 0)
 			{
 				menuPause.SendMessage("onMenuMove", -1);
 			}
-			else if (sTemp.IndexOf("Right:Down") >= 0)
+			else if (msg.IndexOf("Right:Down") >= 0)
 			{
 				menuPause.SendMessage("onMenuMove", 1);
 			}
             
-			if (sTemp.IndexOf("Enter:Down") >= 0)
+			if (msg.IndexOf("Enter:Down") >= 0)
 			{
 				return;
 			}
 		}
 		else if (IsGameOver)
 		{
-			if (hideResultMenu == false && sTemp.IndexOf("Enter:Down") >= 0)
+			if (hideResultMenu == false && msg.IndexOf("Enter:Down") >= 0)
 			{
 				hideResultMenu = true;
 				
@@ -909,37 +909,37 @@ public class BOW_GameProcess : MonoBehaviour {
 			{
 				if (MAchivementUIManager.Instance().mInfoUI != null)
 				{
-					if (sTemp.IndexOf("Enter:Down") >= 0)
+					if (msg.IndexOf("Enter:Down") >= 0)
 					{
 						MAchivementUIManager.Instance().CleanInfoJob();
 					}
-					else if (sTemp.IndexOf("Back:Down") >= 0)
+					else if (msg.IndexOf("Back:Down") >= 0)
 					{
 						MAchivementUIManager.Instance().CleanInfoJob();
 					}
-					else if (sTemp.IndexOf("X:Down") >= 0)
+					else if (msg.IndexOf("X:Down") >= 0)
 					{
 						MAchivementUIManager.Instance().CleanInfoJob();
 					}
-					else if (sTemp.IndexOf("Enter:Down") >= 0
-						|| sTemp.IndexOf("Up:Down") >= 0
-						|| sTemp.IndexOf("Down:Down") >= 0
-						|| sTemp.IndexOf("Back:Down") >= 0
-						|| sTemp.IndexOf("X:Down") >= 0)
+					else if (msg.IndexOf("Enter:Down") >= 0
+						|| msg.IndexOf("Up:Down") >= 0
+						|| msg.IndexOf("Down:Down") >= 0
+						|| msg.IndexOf("Back:Down") >= 0
+						|| msg.IndexOf("X:Down") >= 0)
 					{
 						MAchivementUIManager.Instance().CleanInfoJob();
 					}
 				}
 			}
-			else if (sTemp.IndexOf("Enter:Down") >= 0)
+			else if (msg.IndexOf("Enter:Down") >= 0)
 			{
 				menuOver.SendMessage("onMenuSelect");
 			}
-			else if (sTemp.IndexOf("Up:Down") >= 0)
+			else if (msg.IndexOf("Up:Down") >= 0)
 			{
 				menuOver.SendMessage("onMenuMove", -1);
 			}
-			else if (sTemp.IndexOf("Down:Down") >= 0)
+			else if (msg.IndexOf("Down:Down") >= 0)
 			{
 				menuOver.SendMessage("onMenuMove", 1);
 			}
@@ -951,19 +951,19 @@ public class BOW_GameProcess : MonoBehaviour {
 			return;
 		}
 
-		string sNow = string.Empty;
+		string playerMsg = string.Empty;
         if (GamePlayer == 0)
         {
-            if (sTemp1P.IndexOf("1P_Dev:0:") >= 0)
+            if (msg1P.IndexOf("1P_Dev:0:") >= 0)
             {
-                sNow = sTemp;
+                playerMsg = msg;
             }
         }
 		else
         {
-            if (sTemp1P.IndexOf("1P_Dev:1:") >= 0)
+            if (msg1P.IndexOf("1P_Dev:1:") >= 0)
             {
-                sNow = sTemp;
+                playerMsg = msg;
             }
         }
 		
@@ -983,19 +983,19 @@ public class BOW_GameProcess : MonoBehaviour {
 			}
 			
 			// 左右移动
-			if (BOW_GlobalProcess.g_UseKeyBoardGame && Input.GetKeyDown(KeyCode.LeftArrow) || sNow.IndexOf(":Left:Down") >= 0)
+			if (BOW_GlobalProcess.g_UseKeyBoardGame && Input.GetKeyDown(KeyCode.LeftArrow) || playerMsg.IndexOf(":Left:Down") >= 0)
 			{
 				IsLeftMoveDown = true;
 			}
-			if (BOW_GlobalProcess.g_UseKeyBoardGame && Input.GetKeyUp(KeyCode.LeftArrow) || sNow.IndexOf(":Left:Up") >= 0)
+			if (BOW_GlobalProcess.g_UseKeyBoardGame && Input.GetKeyUp(KeyCode.LeftArrow) || playerMsg.IndexOf(":Left:Up") >= 0)
 			{
 				IsLeftMoveDown = false;
 			}
-			if (BOW_GlobalProcess.g_UseKeyBoardGame && Input.GetKeyDown(KeyCode.RightArrow) || sNow.IndexOf(":Right:Down") >= 0)
+			if (BOW_GlobalProcess.g_UseKeyBoardGame && Input.GetKeyDown(KeyCode.RightArrow) || playerMsg.IndexOf(":Right:Down") >= 0)
 			{
 				IsRightMoveDown = true;
 			}
-			if (BOW_GlobalProcess.g_UseKeyBoardGame && Input.GetKeyUp(KeyCode.RightArrow) || sNow.IndexOf(":Right:Up") >= 0)
+			if (BOW_GlobalProcess.g_UseKeyBoardGame && Input.GetKeyUp(KeyCode.RightArrow) || playerMsg.IndexOf(":Right:Up") >= 0)
 			{
 				IsRightMoveDown = false;
 			}
@@ -1026,19 +1026,19 @@ public class BOW_GameProcess : MonoBehaviour {
 			}
 			
 			// 方向
-			if (BOW_GlobalProcess.g_UseKeyBoardGame && Input.GetKeyDown(KeyCode.A) || sNow.IndexOf(":TurnLeft:Down") >= 0)
+			if (BOW_GlobalProcess.g_UseKeyBoardGame && Input.GetKeyDown(KeyCode.A) || playerMsg.IndexOf(":TurnLeft:Down") >= 0)
 			{
 				IsLeftTurnDown = true;
 			}
-			if (BOW_GlobalProcess.g_UseKeyBoardGame && Input.GetKeyUp(KeyCode.A) || sNow.IndexOf(":TurnLeft:Up") >= 0)
+			if (BOW_GlobalProcess.g_UseKeyBoardGame && Input.GetKeyUp(KeyCode.A) || playerMsg.IndexOf(":TurnLeft:Up") >= 0)
 			{
 				IsLeftTurnDown = false;
 			}
-			if (BOW_GlobalProcess.g_UseKeyBoardGame && Input.GetKeyDown(KeyCode.D) || sNow.IndexOf(":TurnRight:Down") >= 0)
+			if (BOW_GlobalProcess.g_UseKeyBoardGame && Input.GetKeyDown(KeyCode.D) || playerMsg.IndexOf(":TurnRight:Down") >= 0)
 			{
 				IsRightTurnDown = true;
 			}
-			if (BOW_GlobalProcess.g_UseKeyBoardGame && Input.GetKeyUp(KeyCode.D) || sNow.IndexOf(":TurnRight:Up") >= 0)
+			if (BOW_GlobalProcess.g_UseKeyBoardGame && Input.GetKeyUp(KeyCode.D) || playerMsg.IndexOf(":TurnRight:Up") >= 0)
 			{
 				IsRightTurnDown = false;
 			}
@@ -1066,8 +1066,8 @@ public class BOW_GameProcess : MonoBehaviour {
 			}
 			
 			// 是否蓄力
-			CheckAngle(sNow);
-			if (BOW_GlobalProcess.g_UseKeyBoardGame && Input.GetKeyDown(KeyCode.Return) || sNow.IndexOf(":Enter:Down") >= 0)
+			CheckAngle(playerMsg);
+			if (BOW_GlobalProcess.g_UseKeyBoardGame && Input.GetKeyDown(KeyCode.Return) || playerMsg.IndexOf(":Enter:Down") >= 0)
 			{
 				if (BOW_GlobalProcess.g_IsTeachMode == true && GetComponent<BOW_TeachMenuProcess>().GetTeachLogic() == 0)
 				{
@@ -1110,14 +1110,14 @@ public class BOW_GameProcess : MonoBehaviour {
 		}
 		else if (state == "Force")
 		{
-			CheckAngle(sNow);
+			CheckAngle(playerMsg);
 
-			bool bTemp = false;
+			bool canThrow = false;
 			if (BOW_GlobalProcess.g_IsTeachMode == true)
 			{
 				if (GetComponent<BOW_TeachMenuProcess>().GetTeachLogic() == 2)
 				{
-					if (BOW_GlobalProcess.g_UseKeyBoardGame && Input.GetKeyDown(KeyCode.Return) || sNow.IndexOf(":Enter:Down") >= 0)
+					if (BOW_GlobalProcess.g_UseKeyBoardGame && Input.GetKeyDown(KeyCode.Return) || playerMsg.IndexOf(":Enter:Down") >= 0)
 					{
 						GetComponent<BOW_TeachMenuProcess>().ChangeTeachText(true);
 					}
@@ -1132,32 +1132,32 @@ public class BOW_GameProcess : MonoBehaviour {
 				}
 				else if (GetComponent<BOW_TeachMenuProcess>().GetTeachLogic() == 5)
 				{
-					bTemp = true;
+					canThrow = true;
 				}
 				else if (GetComponent<BOW_TeachMenuProcess>().GetTeachLogic() == 9)
 				{
-					bTemp = true;
+					canThrow = true;
 				}
 			}
 			else
 			{
-				bTemp = true;
+				canThrow = true;
 			}
 			
 			if (BOW_GlobalProcess.g_UseKeyBoardGame && Input.GetKeyDown(KeyCode.Q))
 			{
-				sNow = "Throw:1:10:9999";
+				playerMsg = "Throw:1:10:9999";
 			}
 			else if (BOW_GlobalProcess.g_UseKeyBoardGame && Input.GetKeyDown(KeyCode.W))
 			{
-				sNow = "Throw:5:500:500";
+				playerMsg = "Throw:5:500:500";
 			}
 			else if (BOW_GlobalProcess.g_UseKeyBoardGame && Input.GetKeyDown(KeyCode.E))
 			{
-				sNow = "Throw:10:1000:0";
+				playerMsg = "Throw:10:1000:0";
 			}
 			
-			if (bTemp && sNow.IndexOf("Throw") >= 0)
+			if (canThrow && playerMsg.IndexOf("Throw") >= 0)
 			{
 				if (BOW_GlobalProcess.g_IsTeachMode == true)
 				{
@@ -1173,11 +1173,11 @@ public class BOW_GameProcess : MonoBehaviour {
 					}
 				}
 				
-				sNow = sNow.Substring(sNow.IndexOf("Throw"));
-				string[] sTemp2 = sNow.Split(":"[0]);
-				string rotateStr = sTemp2[1];
-				string forceStr = sTemp2[2];
-				string dfaccuracyStr = Regex.Match(sTemp2[3], "^-?\\d+").Value;
+				playerMsg = playerMsg.Substring(playerMsg.IndexOf("Throw"));
+				string[] throwParts = playerMsg.Split(":"[0]);
+				string rotateStr = throwParts[1];
+				string forceStr = throwParts[2];
+				string dfaccuracyStr = Regex.Match(throwParts[3], "^-?\\d+").Value;
 
 				int rotateVal;
 				int forceVal;
@@ -1276,7 +1276,7 @@ public class BOW_GameProcess : MonoBehaviour {
         }
 	}
 	
-	private void CheckAngle(string sTemp)
+	private void CheckAngle(string msg)
     {
         if (BOW_GlobalProcess.g_UseKeyBoardGame && Input.GetKey(KeyCode.UpArrow))
         {
@@ -1294,11 +1294,11 @@ public class BOW_GameProcess : MonoBehaviour {
                 FireAngle = 1000;
             }
         }
-		if (sTemp.IndexOf(":Ang:") >= 0)
+		if (msg.IndexOf(":Ang:") >= 0)
 		{
-			int index = sTemp.IndexOf(":Ang:");
-        	string idStr = Regex.Match(sTemp.Substring(index + 5), "^-?\\d+").Value;
-			int angle = int.Parse(idStr);
+			int index = msg.IndexOf(":Ang:");
+        	string angleStr = Regex.Match(msg.Substring(index + 5), "^-?\\d+").Value;
+			int angle = int.Parse(angleStr);
 			if(angle > 1000) 
 				angle = 1000;
 			if(angle < 0)

@@ -421,9 +421,9 @@ public class BOW_GameProcess : MonoBehaviour {
 
         // 依次激活保龄球瓶
         GameObject ping = null;
-        for (int num = 0; num < 10; num++)
+        for (int i = 0; i < 10; i++)
         {
-            ping = PingList[num] as GameObject;
+            ping = PingList[i] as GameObject;
             ping.GetComponent<BOW_PingProcess>().ActivePing();
         }
 
@@ -472,9 +472,9 @@ public class BOW_GameProcess : MonoBehaviour {
 
 			Vector3 point = Vector3.zero;
 			GameObject ping = null;
-			for (int num = 0; num < 10; num++)
+			for (int i = 0; i < 10; i++)
 			{
-				ping = PingList[num] as GameObject;
+				ping = PingList[i] as GameObject;
 				point.x = ping.transform.position.x;
 				point.y = 0.201F;
 				point.z = ping.transform.position.z;
@@ -524,11 +524,11 @@ public class BOW_GameProcess : MonoBehaviour {
 
         if (GameMode == 2)
 		{
-			int[] tempList = BOW_GlobalProcess.g_PingList[GameRound - 1] as int[];
+			int[] roundPings = BOW_GlobalProcess.g_PingList[GameRound - 1] as int[];
 			
 			for (int i = 0; i < 10; i++)
 			{
-				PingArray[i] = tempList[i];
+				PingArray[i] = roundPings[i];
 			}
         }
         else
@@ -1507,9 +1507,9 @@ public class BOW_GameProcess : MonoBehaviour {
 		GameObject ping = null;
 		GameObject point = null;
 		
-		for (int num = 1; num <= 10; num++)
+		for (int i = 1; i <= 10; i++)
 		{
-			if (num == 1)
+			if (i == 1)
 			{
 				ping = BOW_GlobalProcess.CreateSceneObject("BOW/Ping/BowlingPingRed", Vector3.up, Quaternion.identity);
 			}
@@ -1518,11 +1518,11 @@ public class BOW_GameProcess : MonoBehaviour {
 				ping = BOW_GlobalProcess.CreateSceneObject("BOW/Ping/BowlingPingWhite", Vector3.up, Quaternion.identity);
 			}
 			
-			ping.name = PingBaseName + num.ToString("00");
+			ping.name = PingBaseName + i.ToString("00");
 			ping.SetActiveRecursively(false);
 			PingList.Add(ping);
 			
-			point = GameObject.Find(PointBaseName + num.ToString("00"));
+			point = GameObject.Find(PointBaseName + i.ToString("00"));
 			PointList.Add(point.transform.position + new Vector3(0, 1.4F, 0));
 		}
     }
@@ -1534,25 +1534,25 @@ public class BOW_GameProcess : MonoBehaviour {
 			return;
 		}
 		
-		Vector3 v3 = Vector3.zero;
+		Vector3 pingPos = Vector3.zero;
 		GameObject ping = null;
 		
 		// 将球道的数字UI提示隐藏
-		MeshRenderer[] gphs = beiJingNumGround.GetComponentsInChildren<MeshRenderer>();
-		foreach(MeshRenderer gph in gphs)
-			gph.enabled = false;
+		MeshRenderer[] numberRenderers = beiJingNumGround.GetComponentsInChildren<MeshRenderer>();
+		foreach(MeshRenderer numberRenderer in numberRenderers)
+			numberRenderer.enabled = false;
 		
 		// 隐藏或激活自己需要打的保龄球瓶
-		for (int num = 0; num < 10; num++)
+		for (int i = 0; i < 10; i++)
 		{
-			ping = PingList[num] as GameObject;
-			v3 = (Vector3)PointList[num];
+			ping = PingList[i] as GameObject;
+			pingPos = (Vector3)PointList[i];
 
-			if (array[num] == 1)
+			if (array[i] == 1)
 			{
 				NeedHitNum++;
 				ping.SetActiveRecursively(true);
-				ping.transform.position = v3;
+				ping.transform.position = pingPos;
 				ping.transform.rotation = Quaternion.identity;
 				ping.GetComponent<BOW_PingProcess>().InitBowlingPing();
 			}
@@ -1560,7 +1560,7 @@ public class BOW_GameProcess : MonoBehaviour {
 			{
 				ping.SetActiveRecursively(false);
 				//显示开始隐藏的数字
-				beiJingNumGround.transform.Find("Rroject_Bowling_number" + (num + 1).ToString("00")).renderer.enabled = true;
+				beiJingNumGround.transform.Find("Rroject_Bowling_number" + (i + 1).ToString("00")).renderer.enabled = true;
 			}
 		}
     }
@@ -1577,29 +1577,29 @@ public class BOW_GameProcess : MonoBehaviour {
             StartCoroutine(menuStartAnim.GetComponent<BOW_StartAnimMenuProcess>().ShowMessage(GamePlayer));
         }
 
-		bool bTemp = true;
+		bool needInitPing = true;
 		
 		if (IsSingleMode)
 		{
 			if (GameRound == 1)
-				bTemp = false;
+				needInitPing = false;
 		}
 		else
 		{
 			if (GameRound == 1 && GamePlayer == 0)
-				bTemp = false;
+				needInitPing = false;
 		}
 		
-		Debug.Log("needInitPing = " + bTemp);
-		if (bTemp)
+		Debug.Log("needInitPing = " + needInitPing);
+		if (needInitPing)
 		{
 			if (GameMode == 2)
 			{
-                int[] tempList = BOW_GlobalProcess.g_PingList[GameRound-1] as int[];
+                int[] roundPings = BOW_GlobalProcess.g_PingList[GameRound-1] as int[];
 				
 				for (int i = 0; i < 10; i++)
 				{
-					PingArray[i] = tempList[i];
+					PingArray[i] = roundPings[i];
 				}
 			}
 			else
@@ -2014,14 +2014,14 @@ public class BOW_GameProcess : MonoBehaviour {
 	
 	private void ProcessHitEnd()
     {
-		bool bTemp = false;
+		bool teachOver = false;
 		if (BOW_GlobalProcess.g_IsTeachMode && GetComponent<BOW_TeachMenuProcess>().GetSucceedNum() == 4)
 		{
-			bTemp = true;
+			teachOver = true;
 			ProcessPlayerHitOver(true);
 		}
 		
-		if (bTemp)
+		if (teachOver)
 			return;
 	
 		if (BOW_GlobalProcess.g_IsTeachMode)

@@ -1189,7 +1189,7 @@ public class BOW_GameProcess : MonoBehaviour {
                 
 
                 // 旋转值
-                FireDirAccuracy = (((float)dfaccuracyVal) / 10000.0f) * 2.2f;
+                FireDirAccuracy = (dfaccuracyVal / 10000.0f) * 2.2f;
 
                 if (rotateVal == 1)
                 {

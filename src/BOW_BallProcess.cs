@@ -130,28 +130,28 @@ public class BOW_BallProcess : MonoBehaviour {
 		
 		if(BOW_GameProcess.Game1PBall == 0)
 		{
-			int i = Random.Range(0,2) + 1;
-			ballModel1P_A = BOW_GlobalProcess.CreatePrefabObject("BOW/Ball/BowlingBall0" + i.ToString());
-			ballModel1P_B = BOW_GlobalProcess.CreatePrefabObject("BOW/Ball/BowlingBall0" + i.ToString());
+			int ballNum = Random.Range(0,2) + 1;
+			ballModel1P_A = BOW_GlobalProcess.CreatePrefabObject("BOW/Ball/BowlingBall0" + ballNum.ToString());
+			ballModel1P_B = BOW_GlobalProcess.CreatePrefabObject("BOW/Ball/BowlingBall0" + ballNum.ToString());
 		}
 		else
 		{
-			int i = BOW_GameProcess.Game1PBall;
-			ballModel1P_A = BOW_GlobalProcess.CreatePrefabObject("BOW/Ball/Bowling_" + i.ToString("00") + "_A");
-			ballModel1P_B = BOW_GlobalProcess.CreatePrefabObject("BOW/Ball/Bowling_" + i.ToString("00") + "_B");
+			int ballNum = BOW_GameProcess.Game1PBall;
+			ballModel1P_A = BOW_GlobalProcess.CreatePrefabObject("BOW/Ball/Bowling_" + ballNum.ToString("00") + "_A");
+			ballModel1P_B = BOW_GlobalProcess.CreatePrefabObject("BOW/Ball/Bowling_" + ballNum.ToString("00") + "_B");
 		}
 		
 		if(BOW_GameProcess.Game2PBall == 0)
 		{
-			int i = Random.Range(0,2) + 1;
-			ballModel2P_A = BOW_GlobalProcess.CreatePrefabObject("BOW/Ball/BowlingBall0" + i.ToString());
-			ballModel2P_B = BOW_GlobalProcess.CreatePrefabObject("BOW/Ball/BowlingBall0" + i.ToString());
+			int ballNum = Random.Range(0,2) + 1;
+			ballModel2P_A = BOW_GlobalProcess.CreatePrefabObject("BOW/Ball/BowlingBall0" + ballNum.ToString());
+			ballModel2P_B = BOW_GlobalProcess.CreatePrefabObject("BOW/Ball/BowlingBall0" + ballNum.ToString());
 		}
 		else
 		{
-			int i = BOW_GameProcess.Game2PBall;
-			ballModel2P_A = BOW_GlobalProcess.CreatePrefabObject("BOW/Ball/Bowling_" + i.ToString("00") + "_A");
-			ballModel2P_B = BOW_GlobalProcess.CreatePrefabObject("BOW/Ball/Bowling_" + i.ToString("00") + "_B");
+			int ballNum = BOW_GameProcess.Game2PBall;
+			ballModel2P_A = BOW_GlobalProcess.CreatePrefabObject("BOW/Ball/Bowling_" + ballNum.ToString("00") + "_A");
+			ballModel2P_B = BOW_GlobalProcess.CreatePrefabObject("BOW/Ball/Bowling_" + ballNum.ToString("00") + "_B");
 		}
 		
 		initballModel(ballModel1P_A);
@@ -182,10 +182,10 @@ public class BOW_BallProcess : MonoBehaviour {
 	
 	private void initballModel(GameObject ballModel)
 	{
-		Component[] compons = ballModel.GetComponentsInChildren<Component>();
-		foreach(Component com in compons)
+		Component[] components = ballModel.GetComponentsInChildren<Component>();
+		foreach(Component component in components)
 		{
-			com.gameObject.layer = gameObject.layer;
+			component.gameObject.layer = gameObject.layer;
 		}
 		TrailRenderer[] trails = ballModel.GetComponentsInChildren<TrailRenderer>();
 		foreach(TrailRenderer trail in trails)
@@ -534,8 +534,8 @@ public class BOW_BallProcess : MonoBehaviour {
 			{
 				StopEffect();
 				ballState = BOW_BallState.Hit;
-				ContactPoint cp = collision.contacts[0];
-				Vector3 hitPos = cp.point;
+				ContactPoint contact = collision.contacts[0];
+				Vector3 hitPos = contact.point;
 				hitPos.y += 0.05f;
 				BOW_GlobalProcess.CreateEffectObject("Bowling_ping",hitPos,Quaternion.identity);
 				if(firstHitTime == 0)

@@ -29,16 +29,16 @@ public class BOW_NpcProcess : MonoBehaviour {
 		
 		for(int i =0;i < npcList.Count;i++)
 		{
-			Animation animation = (Animation)npcList[i];
+			Animation npcAnim = (Animation)npcList[i];
 			
 			if(state == BOW_NpcState.Idle)
 			{
-				AnimationState item = animation["act_idle_people_02"];
-				item.wrapMode = WrapMode.Loop;
-				item.layer = 0;
-				item.weight = 1;
-				item.speed = Random.Range(0.8f,1.1f);
-				animation.CrossFade("act_idle_people_02",0.3f,PlayMode.StopAll);
+				AnimationState actState = npcAnim["act_idle_people_02"];
+				actState.wrapMode = WrapMode.Loop;
+				actState.layer = 0;
+				actState.weight = 1;
+				actState.speed = Random.Range(0.8f,1.1f);
+				npcAnim.CrossFade("act_idle_people_02",0.3f,PlayMode.StopAll);
 			}
 			else if(state == BOW_NpcState.Into)
 			{
@@ -72,12 +72,12 @@ public class BOW_NpcProcess : MonoBehaviour {
 					}
 				}
 				
-				AnimationState item = animation[actName];
-				item.wrapMode = WrapMode.Loop;
-				item.layer = 1;
-				item.weight = 1;
-				item.speed = Random.Range(0.6f,0.9f);
-				animation.CrossFade(actName,0.3f);
+				AnimationState actState = npcAnim[actName];
+				actState.wrapMode = WrapMode.Loop;
+				actState.layer = 1;
+				actState.weight = 1;
+				actState.speed = Random.Range(0.6f,0.9f);
+				npcAnim.CrossFade(actName,0.3f);
 			}
 			else if(state == BOW_NpcState.Rand)
 			{
@@ -113,23 +113,23 @@ public class BOW_NpcProcess : MonoBehaviour {
 						}
 					}
 					
-					AnimationState item = animation[actName];
-					item.wrapMode = WrapMode.Once;
-					item.layer = 1;
-					item.weight = 1;
-					item.speed = Random.Range(0.6f,0.8f);
-					animation.CrossFade(actName,0.3f);
+					AnimationState actState = npcAnim[actName];
+					actState.wrapMode = WrapMode.Once;
+					actState.layer = 1;
+					actState.weight = 1;
+					actState.speed = Random.Range(0.6f,0.8f);
+					npcAnim.CrossFade(actName,0.3f);
 				}
 			}
 			else if(state == BOW_NpcState.Ready)
 			{
 				string actName = "act_ready_people_01";
 				
-				AnimationState item = animation.CrossFadeQueued(actName,0.3f,QueueMode.CompleteOthers,PlayMode.StopSameLayer);
-				item.wrapMode = WrapMode.Loop;
-				item.layer = 1;
-				item.weight = 1;
-				item.speed = Random.Range(0.6f,0.9f);
+				AnimationState actState = npcAnim.CrossFadeQueued(actName,0.3f,QueueMode.CompleteOthers,PlayMode.StopSameLayer);
+				actState.wrapMode = WrapMode.Loop;
+				actState.layer = 1;
+				actState.weight = 1;
+				actState.speed = Random.Range(0.6f,0.9f);
 			}
 			else if(state == BOW_NpcState.Strike)
 			{
@@ -143,12 +143,12 @@ public class BOW_NpcProcess : MonoBehaviour {
 					actName = "act_strike_people_02";
 				}
 				
-				AnimationState item = animation[actName];
-				item.wrapMode = WrapMode.Once;
-				item.layer = 1;
-				item.weight = 1;
-				item.speed = Random.Range(0.6f,0.9f);
-				animation.CrossFade(actName,0.3f);
+				AnimationState actState = npcAnim[actName];
+				actState.wrapMode = WrapMode.Once;
+				actState.layer = 1;
+				actState.weight = 1;
+				actState.speed = Random.Range(0.6f,0.9f);
+				npcAnim.CrossFade(actName,0.3f);
 			}
 			else if(state == BOW_NpcState.Spare)
 			{
@@ -168,12 +168,12 @@ public class BOW_NpcProcess : MonoBehaviour {
 					actName = "act_spare_people_03";
 				}
 				
-				AnimationState item = animation[actName];
-				item.wrapMode = WrapMode.Once;
-				item.layer = 1;
-				item.weight = 1;
-				item.speed = Random.Range(0.6f,0.9f);
-				animation.CrossFade(actName,0.3f);
+				AnimationState actState = npcAnim[actName];
+				actState.wrapMode = WrapMode.Once;
+				actState.layer = 1;
+				actState.weight = 1;
+				actState.speed = Random.Range(0.6f,0.9f);
+				npcAnim.CrossFade(actName,0.3f);
 			}
 			else if(state == BOW_NpcState.Miss)
 			{
@@ -193,12 +193,12 @@ public class BOW_NpcProcess : MonoBehaviour {
 					actName = "act_miss_people_03";
 				}
 				
-				AnimationState item = animation[actName];
-				item.wrapMode = WrapMode.Once;
-				item.layer = 1;
-				item.weight = 1;
-				item.speed = Random.Range(0.6f,0.9f);
-				animation.CrossFade(actName,0.3f);
+				AnimationState actState = npcAnim[actName];
+				actState.wrapMode = WrapMode.Once;
+				actState.layer = 1;
+				actState.weight = 1;
+				actState.speed = Random.Range(0.6f,0.9f);
+				npcAnim.CrossFade(actName,0.3f);
 			}
 			else if(state == BOW_NpcState.Turkey)
 			{
@@ -218,12 +218,12 @@ public class BOW_NpcProcess : MonoBehaviour {
 					actName = "act_turkey_people_03";
 				}
 				
-				AnimationState item = animation[actName];
-				item.wrapMode = WrapMode.Once;
-				item.layer = 1;
-				item.weight = 1;
-				item.speed = Random.Range(0.6f,0.9f);
-				animation.CrossFade(actName,0.3f);
+				AnimationState actState = npcAnim[actName];
+				actState.wrapMode = WrapMode.Once;
+				actState.layer = 1;
+				actState.weight = 1;
+				actState.speed = Random.Range(0.6f,0.9f);
+				npcAnim.CrossFade(actName,0.3f);
 			}
 			else if(state == BOW_NpcState.Result)
 			{
@@ -237,12 +237,12 @@ public class BOW_NpcProcess : MonoBehaviour {
 					actName = "act_result_people_02";
 				}
 				
-				AnimationState item = animation[actName];
-				item.wrapMode = WrapMode.Once;
-				item.layer = 1;
-				item.weight = 1;
-				item.speed = Random.Range(0.6f,0.8f);
-				animation.CrossFade(actName,0.3f);
+				AnimationState actState = npcAnim[actName];
+				actState.wrapMode = WrapMode.Once;
+				actState.layer = 1;
+				actState.weight = 1;
+				actState.speed = Random.Range(0.6f,0.8f);
+				npcAnim.CrossFade(actName,0.3f);
 			}
 		}
 	}

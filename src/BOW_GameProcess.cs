@@ -95,7 +95,7 @@ public class BOW_GameProcess : MonoBehaviour {
 	static private BOW_PlayerProcess player1PProcess = null;
 	static private GameObject player2PObject = null;
 	static private BOW_PlayerProcess player2PProcess = null;
-	static private GameObject beiJingNumGround = null;
+	static private GameObject numberBoard = null;
 	
 	static public PlayerGameData[] PlayerResultArray = new PlayerGameData[2] { new PlayerGameData(), new PlayerGameData() };
 	
@@ -244,7 +244,7 @@ public class BOW_GameProcess : MonoBehaviour {
         lightDown3 = GameObject.Find("Bowling_Road_TX2");
 		
 		// 获取球道背后的数值背景板
-		beiJingNumGround = GameObject.Find("BowlingBackGroundWall");
+		numberBoard = GameObject.Find("BowlingBackGroundWall");
         
 		// 关闭两侧光
         lightLeftUp.SetActiveRecursively(false);
@@ -1538,7 +1538,7 @@ public class BOW_GameProcess : MonoBehaviour {
 		GameObject ping = null;
 		
 		// 将球道的数字UI提示隐藏
-		MeshRenderer[] numberRenderers = beiJingNumGround.GetComponentsInChildren<MeshRenderer>();
+		MeshRenderer[] numberRenderers = numberBoard.GetComponentsInChildren<MeshRenderer>();
 		foreach(MeshRenderer numberRenderer in numberRenderers)
 			numberRenderer.enabled = false;
 		
@@ -1560,7 +1560,7 @@ public class BOW_GameProcess : MonoBehaviour {
 			{
 				ping.SetActiveRecursively(false);
 				//显示开始隐藏的数字
-				beiJingNumGround.transform.Find("Rroject_Bowling_number" + (i + 1).ToString("00")).renderer.enabled = true;
+				numberBoard.transform.Find("Rroject_Bowling_number" + (i + 1).ToString("00")).renderer.enabled = true;
 			}
 		}
     }
@@ -2444,7 +2444,7 @@ public class BOW_GameProcess : MonoBehaviour {
 		{
 			PingArray[index - 1] = 0;
 			//如果倒了一个则显示数字
-			beiJingNumGround.transform.Find("Rroject_Bowling_number" + index.ToString("00")).renderer.enabled = true;
+			numberBoard.transform.Find("Rroject_Bowling_number" + index.ToString("00")).renderer.enabled = true;
 		}
 		else
 		{

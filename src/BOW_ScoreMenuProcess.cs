@@ -138,59 +138,59 @@ public class BOW_ScoreMenuProcess : MonoBehaviour
 
     private void ShowScoreCommon(string objname, int player, int round)
     {
-        string text = BOW_GameProcess.PlayerResultArray[player].BallResult1[round - 1];
-        if (text == string.Empty)
+        string firstBall = BOW_GameProcess.PlayerResultArray[player].BallResult1[round - 1];
+        if (firstBall == string.Empty)
         {
             base.transform.Find(objname).Find("ScoreNumA").renderer.enabled = false;
         }
         else
         {
             base.transform.Find(objname).Find("ScoreNumA").renderer.enabled = true;
-            if (text == "X")
+            if (firstBall == "X")
             {
                 base.transform.Find(objname).Find("ScoreNumA").renderer.material.mainTexture = this.numTexture1[11];
             }
-            else if (text == "-")
+            else if (firstBall == "-")
             {
                 base.transform.Find(objname).Find("ScoreNumA").renderer.material.mainTexture = this.numTexture1[13];
             }
             else
             {
-                int num = int.Parse(text);
-                base.transform.Find(objname).Find("ScoreNumA").renderer.material.mainTexture = this.numTexture1[num];
+                int pins = int.Parse(firstBall);
+                base.transform.Find(objname).Find("ScoreNumA").renderer.material.mainTexture = this.numTexture1[pins];
             }
         }
-        string text2 = BOW_GameProcess.PlayerResultArray[player].BallResult2[round - 1];
-        if (text2 == string.Empty)
+        string secondBall = BOW_GameProcess.PlayerResultArray[player].BallResult2[round - 1];
+        if (secondBall == string.Empty)
         {
             base.transform.Find(objname).Find("ScoreNumB").renderer.enabled = false;
         }
         else
         {
             base.transform.Find(objname).Find("ScoreNumB").renderer.enabled = true;
-            if (text2 == "/")
+            if (secondBall == "/")
             {
                 base.transform.Find(objname).Find("ScoreNumB").renderer.material.mainTexture = this.numTexture1[10];
             }
-            else if (text2 == "-")
+            else if (secondBall == "-")
             {
                 base.transform.Find(objname).Find("ScoreNumB").renderer.material.mainTexture = this.numTexture1[13];
             }
             else
             {
-                int num2 = int.Parse(text2);
-                base.transform.Find(objname).Find("ScoreNumB").renderer.material.mainTexture = this.numTexture1[num2];
+                int pins = int.Parse(secondBall);
+                base.transform.Find(objname).Find("ScoreNumB").renderer.material.mainTexture = this.numTexture1[pins];
             }
         }
-        int num3 = BOW_GameProcess.PlayerResultArray[player].RoundScore[round - 1];
-        if (num3 == 0)
+        int roundScore = BOW_GameProcess.PlayerResultArray[player].RoundScore[round - 1];
+        if (roundScore == 0)
         {
             if (BOW_GameProcess.GameMode != 1)
             {
                 base.transform.Find(objname).Find("ScoreNumA").renderer.enabled = false;
                 base.transform.Find(objname).Find("ScoreNumB").renderer.enabled = false;
                 base.transform.Find(objname).Find("ScoreNumF").renderer.enabled = false;
-                if (text == "X")
+                if (firstBall == "X")
                 {
                     base.transform.Find(objname).Find("ScoreNumF").renderer.enabled = true;
                     if (BOW_GameProcess.GameMode == 2)
@@ -202,7 +202,7 @@ public class BOW_ScoreMenuProcess : MonoBehaviour
                         base.transform.Find(objname).Find("ScoreNumF").renderer.material.mainTexture = this.numTexture1[11];
                     }
                 }
-                else if (text != string.Empty)
+                else if (firstBall != string.Empty)
                 {
                     base.transform.Find(objname).Find("ScoreNumF").renderer.enabled = true;
                     base.transform.Find(objname).Find("ScoreNumF").renderer.material.mainTexture = this.numTexture1[13];
@@ -211,19 +211,19 @@ public class BOW_ScoreMenuProcess : MonoBehaviour
         }
         else
         {
-            int num4 = num3 / 100;
-            int num5 = num3 % 100 / 10;
-            int num6 = num3 % 100 % 10;
-            base.transform.Find(objname).Find("ScoreNumC").renderer.material.mainTexture = this.numTexture1[num4];
-            base.transform.Find(objname).Find("ScoreNumD").renderer.material.mainTexture = this.numTexture1[num5];
-            base.transform.Find(objname).Find("ScoreNumE").renderer.material.mainTexture = this.numTexture1[num6];
-            if (num3 >= 100)
+            int hundred = roundScore / 100;
+            int ten = roundScore % 100 / 10;
+            int one = roundScore % 100 % 10;
+            base.transform.Find(objname).Find("ScoreNumC").renderer.material.mainTexture = this.numTexture1[hundred];
+            base.transform.Find(objname).Find("ScoreNumD").renderer.material.mainTexture = this.numTexture1[ten];
+            base.transform.Find(objname).Find("ScoreNumE").renderer.material.mainTexture = this.numTexture1[one];
+            if (roundScore >= 100)
             {
                 base.transform.Find(objname).Find("ScoreNumC").renderer.enabled = true;
                 base.transform.Find(objname).Find("ScoreNumD").renderer.enabled = true;
                 base.transform.Find(objname).Find("ScoreNumE").renderer.enabled = true;
             }
-            else if (num3 >= 10)
+            else if (roundScore >= 10)
             {
                 base.transform.Find(objname).Find("ScoreNumC").renderer.enabled = false;
                 base.transform.Find(objname).Find("ScoreNumD").renderer.enabled = true;
@@ -240,122 +240,122 @@ public class BOW_ScoreMenuProcess : MonoBehaviour
 
     private void ShowScoreSpecial(int player, int round)
     {
-        string text = BOW_GameProcess.PlayerResultArray[player].BallResult1[round - 1];
-        if (text == string.Empty)
+        string firstBall = BOW_GameProcess.PlayerResultArray[player].BallResult1[round - 1];
+        if (firstBall == string.Empty)
         {
             base.transform.Find("Score04").Find("ScoreNumA").renderer.enabled = false;
         }
         else
         {
             base.transform.Find("Score04").Find("ScoreNumA").renderer.enabled = true;
-            if (text == "X")
+            if (firstBall == "X")
             {
                 base.transform.Find("Score04").Find("ScoreNumA").renderer.material.mainTexture = this.numTexture1[11];
             }
-            else if (text == "-")
+            else if (firstBall == "-")
             {
                 base.transform.Find("Score04").Find("ScoreNumA").renderer.material.mainTexture = this.numTexture1[13];
             }
             else
             {
-                int num = int.Parse(text);
-                base.transform.Find("Score04").Find("ScoreNumA").renderer.material.mainTexture = this.numTexture1[num];
+                int pins = int.Parse(firstBall);
+                base.transform.Find("Score04").Find("ScoreNumA").renderer.material.mainTexture = this.numTexture1[pins];
             }
         }
-        string text2 = string.Empty;
-        if (text == "X")
+        string secondBall = string.Empty;
+        if (firstBall == "X")
         {
-            text2 = BOW_GameProcess.PlayerResultArray[player].BallResult1[round];
+            secondBall = BOW_GameProcess.PlayerResultArray[player].BallResult1[round];
         }
         else
         {
-            text2 = BOW_GameProcess.PlayerResultArray[player].BallResult2[round - 1];
+            secondBall = BOW_GameProcess.PlayerResultArray[player].BallResult2[round - 1];
         }
-        if (text2 == string.Empty)
+        if (secondBall == string.Empty)
         {
             base.transform.Find("Score04").Find("ScoreNumB").renderer.enabled = false;
         }
         else
         {
             base.transform.Find("Score04").Find("ScoreNumB").renderer.enabled = true;
-            if (text2 == "/")
+            if (secondBall == "/")
             {
                 base.transform.Find("Score04").Find("ScoreNumB").renderer.material.mainTexture = this.numTexture1[10];
             }
-            else if (text2 == "-")
+            else if (secondBall == "-")
             {
                 base.transform.Find("Score04").Find("ScoreNumB").renderer.material.mainTexture = this.numTexture1[13];
             }
-            else if (text2 == "X")
+            else if (secondBall == "X")
             {
                 base.transform.Find("Score04").Find("ScoreNumB").renderer.material.mainTexture = this.numTexture1[11];
             }
             else
             {
-                int num2 = int.Parse(text2);
-                base.transform.Find("Score04").Find("ScoreNumB").renderer.material.mainTexture = this.numTexture1[num2];
+                int pins = int.Parse(secondBall);
+                base.transform.Find("Score04").Find("ScoreNumB").renderer.material.mainTexture = this.numTexture1[pins];
             }
         }
-        string text3 = string.Empty;
-        if (text == "X")
+        string thirdBall = string.Empty;
+        if (firstBall == "X")
         {
             if (BOW_GameProcess.PlayerResultArray[player].BallResult1[round] == "X")
             {
-                text3 = BOW_GameProcess.PlayerResultArray[player].BallResult1[round + 1];
+                thirdBall = BOW_GameProcess.PlayerResultArray[player].BallResult1[round + 1];
             }
             else
             {
-                text3 = BOW_GameProcess.PlayerResultArray[player].BallResult2[round];
+                thirdBall = BOW_GameProcess.PlayerResultArray[player].BallResult2[round];
             }
         }
         else if (BOW_GameProcess.PlayerResultArray[player].BallResult2[round - 1] == "/")
         {
-            text3 = BOW_GameProcess.PlayerResultArray[player].BallResult1[round];
+            thirdBall = BOW_GameProcess.PlayerResultArray[player].BallResult1[round];
         }
-        if (text3 == string.Empty)
+        if (thirdBall == string.Empty)
         {
             base.transform.Find("Score04").Find("ScoreNumG").renderer.enabled = false;
         }
         else
         {
             base.transform.Find("Score04").Find("ScoreNumG").renderer.enabled = true;
-            if (text3 == "/")
+            if (thirdBall == "/")
             {
                 base.transform.Find("Score04").Find("ScoreNumG").renderer.material.mainTexture = this.numTexture1[10];
             }
-            else if (text3 == "X")
+            else if (thirdBall == "X")
             {
                 base.transform.Find("Score04").Find("ScoreNumG").renderer.material.mainTexture = this.numTexture1[11];
             }
-            else if (text3 == "-")
+            else if (thirdBall == "-")
             {
                 base.transform.Find("Score04").Find("ScoreNumG").renderer.material.mainTexture = this.numTexture1[13];
             }
             else
             {
-                int num3 = int.Parse(text3);
-                base.transform.Find("Score04").Find("ScoreNumG").renderer.material.mainTexture = this.numTexture1[num3];
+                int pins = int.Parse(thirdBall);
+                base.transform.Find("Score04").Find("ScoreNumG").renderer.material.mainTexture = this.numTexture1[pins];
             }
         }
-        int num4 = BOW_GameProcess.PlayerResultArray[player].RoundScore[round - 1];
-        if (num4 == 0)
+        int roundScore = BOW_GameProcess.PlayerResultArray[player].RoundScore[round - 1];
+        if (roundScore == 0)
         {
         }
         else
         {
-            int num5 = num4 / 100;
-            int num6 = num4 % 100 / 10;
-            int num7 = num4 % 100 % 10;
-            base.transform.Find("Score04").Find("ScoreNumC").renderer.material.mainTexture = this.numTexture1[num5];
-            base.transform.Find("Score04").Find("ScoreNumD").renderer.material.mainTexture = this.numTexture1[num6];
-            base.transform.Find("Score04").Find("ScoreNumE").renderer.material.mainTexture = this.numTexture1[num7];
-            if (num4 >= 100)
+            int hundred = roundScore / 100;
+            int ten = roundScore % 100 / 10;
+            int one = roundScore % 100 % 10;
+            base.transform.Find("Score04").Find("ScoreNumC").renderer.material.mainTexture = this.numTexture1[hundred];
+            base.transform.Find("Score04").Find("ScoreNumD").renderer.material.mainTexture = this.numTexture1[ten];
+            base.transform.Find("Score04").Find("ScoreNumE").renderer.material.mainTexture = this.numTexture1[one];
+            if (roundScore >= 100)
             {
                 base.transform.Find("Score04").Find("ScoreNumC").renderer.enabled = true;
                 base.transform.Find("Score04").Find("ScoreNumD").renderer.enabled = true;
                 base.transform.Find("Score04").Find("ScoreNumE").renderer.enabled = true;
             }
-            else if (num4 >= 10)
+            else if (roundScore >= 10)
             {
                 base.transform.Find("Score04").Find("ScoreNumC").renderer.enabled = false;
                 base.transform.Find("Score04").Find("ScoreNumD").renderer.enabled = true;
@@ -394,12 +394,12 @@ public class BOW_ScoreMenuProcess : MonoBehaviour
 
     private void SetBackGround(int round)
     {
-        bool flag = false;
+        bool isSpecial = false;
         if (BOW_GameProcess.GameMode == 1 && round == 10)
         {
-            flag = true;
+            isSpecial = true;
         }
-        if (flag)
+        if (isSpecial)
         {
             this.bgMenu.renderer.material.mainTexture = this.specialBG;
         }
@@ -421,7 +421,7 @@ public class BOW_ScoreMenuProcess : MonoBehaviour
         }
         else if (round == 10)
         {
-            if (flag)
+            if (isSpecial)
             {
                 this.markMenu4.renderer.enabled = true;
             }

@@ -115,59 +115,59 @@ public class BOW_ResultMenuProcess : MonoBehaviour
 	private void ShowScore(Transform obj, int player, int round)
 	{
 		SetMenuVisible(obj.transform.Find("Score" + round), false);	
-		string temp1 = BOW_GameProcess.PlayerResultArray[player].BallResult1[round-1];
-		if(temp1 == string.Empty)
+		string firstBall = BOW_GameProcess.PlayerResultArray[player].BallResult1[round-1];
+		if(firstBall == string.Empty)
 		{
 			obj.transform.Find("Score" + round).Find("ScoreNumA").renderer.enabled = false;
 		}
 		else
 		{
 			obj.transform.Find("Score" + round).Find("ScoreNumA").renderer.enabled = true;
-			if(temp1 == "X")
+			if(firstBall == "X")
 			{
 				obj.transform.Find("Score" + round).Find("ScoreNumA").renderer.material.mainTexture = numTexture[11];
 			}
-			else if(temp1 == "-")
+			else if(firstBall == "-")
 			{
 				obj.transform.Find("Score" + round).Find("ScoreNumA").renderer.material.mainTexture = numTexture[13];
 			}
 			else
 			{
-				int temp2 = int.Parse(temp1);
-				obj.transform.Find("Score" + round).Find("ScoreNumA").renderer.material.mainTexture = numTexture[temp2];
+				int pins = int.Parse(firstBall);
+				obj.transform.Find("Score" + round).Find("ScoreNumA").renderer.material.mainTexture = numTexture[pins];
 			}
 		}
-		string temp3 = BOW_GameProcess.PlayerResultArray[player].BallResult2[round-1];
-		if(temp3 == string.Empty)
+		string secondBall = BOW_GameProcess.PlayerResultArray[player].BallResult2[round-1];
+		if(secondBall == string.Empty)
 		{
 			obj.transform.Find("Score" + round).Find("ScoreNumB").renderer.enabled = false;
 		}
 		else
 		{
 			obj.transform.Find("Score" + round).Find("ScoreNumB").renderer.enabled = true;
-			if(temp3 == "/")
+			if(secondBall == "/")
 			{
 				obj.transform.Find("Score" + round).Find("ScoreNumB").renderer.material.mainTexture = numTexture[10];
 			}
-			else if(temp3 == "-")
+			else if(secondBall == "-")
 			{
 				obj.transform.Find("Score" + round).Find("ScoreNumB").renderer.material.mainTexture = numTexture[13];
 			}
 			else
 			{
-				int temp4 = int.Parse(temp3);
-				obj.transform.Find("Score" + round).Find("ScoreNumB").renderer.material.mainTexture = numTexture[temp4];
+				int pins = int.Parse(secondBall);
+				obj.transform.Find("Score" + round).Find("ScoreNumB").renderer.material.mainTexture = numTexture[pins];
 			}
 		}
-		int temp5 = BOW_GameProcess.PlayerResultArray[player].RoundScore[round-1];
-		if(temp5 == 0)
+		int roundScore = BOW_GameProcess.PlayerResultArray[player].RoundScore[round-1];
+		if(roundScore == 0)
 		{
 			if(BOW_GameProcess.GameMode != 1)
 			{
 				obj.transform.Find("Score" + round).Find("ScoreNumA").renderer.enabled = false;
 				obj.transform.Find("Score" + round).Find("ScoreNumB").renderer.enabled = false;
 				obj.transform.Find("Score" + round).Find("ScoreNumF").renderer.enabled = false;
-				if(temp1 == "X")
+				if(firstBall == "X")
 				{
 					obj.transform.Find("Score" + round).Find("ScoreNumF").renderer.enabled = true;
 					if(BOW_GameProcess.GameMode == 2)
@@ -179,7 +179,7 @@ public class BOW_ResultMenuProcess : MonoBehaviour
 						obj.transform.Find("Score" + round).Find("ScoreNumF").renderer.material.mainTexture = numTexture[11];
 					}
 				}
-				else if(temp1 != string.Empty)
+				else if(firstBall != string.Empty)
 				{
 					obj.transform.Find("Score" + round).Find("ScoreNumF").renderer.enabled = true;
 					obj.transform.Find("Score" + round).Find("ScoreNumF").renderer.material.mainTexture = numTexture[13];
@@ -188,19 +188,19 @@ public class BOW_ResultMenuProcess : MonoBehaviour
 		}
 		else
 		{
-			int hundred = temp5/100;
-			int ten = (temp5%100)/10;
-			int one = (temp5%100)%10;
+			int hundred = roundScore/100;
+			int ten = (roundScore%100)/10;
+			int one = (roundScore%100)%10;
 			obj.transform.Find("Score" + round).Find("ScoreNumC").renderer.material.mainTexture = numTexture[hundred];
 			obj.transform.Find("Score" + round).Find("ScoreNumD").renderer.material.mainTexture = numTexture[ten];
 			obj.transform.Find("Score" + round).Find("ScoreNumE").renderer.material.mainTexture = numTexture[one];
-			if(temp5 >= 100)
+			if(roundScore >= 100)
 			{
 				obj.transform.Find("Score" + round).Find("ScoreNumC").renderer.enabled = true;
 				obj.transform.Find("Score" + round).Find("ScoreNumD").renderer.enabled = true;
 				obj.transform.Find("Score" + round).Find("ScoreNumE").renderer.enabled = true;
 			}
-			else if(temp5 >= 10)
+			else if(roundScore >= 10)
 			{
 				obj.transform.Find("Score" + round).Find("ScoreNumC").renderer.enabled = false;
 				obj.transform.Find("Score" + round).Find("ScoreNumD").renderer.enabled = true;
@@ -218,125 +218,125 @@ public class BOW_ResultMenuProcess : MonoBehaviour
 	private void ShowScoreSpecial(Transform obj, int player, int round)
 	{
 		SetMenuVisible(obj.transform.Find("Score11"), false);	
-		string temp1 = BOW_GameProcess.PlayerResultArray[player].BallResult1[round-1];
-		if(temp1 == string.Empty)
+		string firstBall = BOW_GameProcess.PlayerResultArray[player].BallResult1[round-1];
+		if(firstBall == string.Empty)
 		{
 			obj.transform.Find("Score11").Find("ScoreNumA").renderer.enabled = false;
 		}
 		else
 		{
 			obj.transform.Find("Score11").Find("ScoreNumA").renderer.enabled = true;
-			if(temp1 == "X")
+			if(firstBall == "X")
 			{
 				obj.transform.Find("Score11").Find("ScoreNumA").renderer.material.mainTexture = numTexture[11];
 			}
-			else if(temp1 == "-")
+			else if(firstBall == "-")
 			{
 				obj.transform.Find("Score11").Find("ScoreNumA").renderer.material.mainTexture = numTexture[13];
 			}
 			else
 			{
-				int temp2 = int.Parse(temp1);
-				obj.transform.Find("Score11").Find("ScoreNumA").renderer.material.mainTexture = numTexture[temp2];
+				int pins = int.Parse(firstBall);
+				obj.transform.Find("Score11").Find("ScoreNumA").renderer.material.mainTexture = numTexture[pins];
 			}
 		}
-		string temp3 = string.Empty;
-		if(temp1 == "X")
+		string secondBall = string.Empty;
+		if(firstBall == "X")
 		{
-			temp3 = BOW_GameProcess.PlayerResultArray[player].BallResult1[round];
+			secondBall = BOW_GameProcess.PlayerResultArray[player].BallResult1[round];
 		}
 		else
 		{
-			temp3 = BOW_GameProcess.PlayerResultArray[player].BallResult2[round-1];
+			secondBall = BOW_GameProcess.PlayerResultArray[player].BallResult2[round-1];
 		}
-		if(temp3 == string.Empty)
+		if(secondBall == string.Empty)
 		{
 			obj.transform.Find("Score11").Find("ScoreNumB").renderer.enabled = false;
 		}
 		else
 		{
 			obj.transform.Find("Score11").Find("ScoreNumB").renderer.enabled = true;
-			if(temp3 == "/")
+			if(secondBall == "/")
 			{
 				obj.transform.Find("Score11").Find("ScoreNumB").renderer.material.mainTexture = numTexture[10];
 			}
-			else if(temp3 == "-")
+			else if(secondBall == "-")
 			{
 				obj.transform.Find("Score11").Find("ScoreNumB").renderer.material.mainTexture = numTexture[13];
 			}
-			else if(temp3 == "X")
+			else if(secondBall == "X")
 			{
 				obj.transform.Find("Score11").Find("ScoreNumB").renderer.material.mainTexture = numTexture[11];
 			}
 			else
 			{
-				int temp4 = int.Parse(temp3);
-				obj.transform.Find("Score11").Find("ScoreNumB").renderer.material.mainTexture = numTexture[temp4];
+				int pins = int.Parse(secondBall);
+				obj.transform.Find("Score11").Find("ScoreNumB").renderer.material.mainTexture = numTexture[pins];
 			}
 		}
-		string temp5 = string.Empty;
-		if(temp1 == "X")
+		string thirdBall = string.Empty;
+		if(firstBall == "X")
 		{
 			if(BOW_GameProcess.PlayerResultArray[player].BallResult1[round] == "X")
 			{
-				temp5 = BOW_GameProcess.PlayerResultArray[player].BallResult1[round+1];
+				thirdBall = BOW_GameProcess.PlayerResultArray[player].BallResult1[round+1];
 			}
 			else
 			{
-				temp5 = BOW_GameProcess.PlayerResultArray[player].BallResult2[round];
+				thirdBall = BOW_GameProcess.PlayerResultArray[player].BallResult2[round];
 			}
 		}
 		else
 		{
 			if(BOW_GameProcess.PlayerResultArray[player].BallResult2[round-1] == "/")
 			{
-				temp5 = BOW_GameProcess.PlayerResultArray[player].BallResult1[round];
+				thirdBall = BOW_GameProcess.PlayerResultArray[player].BallResult1[round];
 			}
 		}
-		if(temp5 == string.Empty)
+		if(thirdBall == string.Empty)
 		{
 			obj.transform.Find("Score11").Find("ScoreNumG").renderer.enabled = false;
 		}
 		else
 		{
 			obj.transform.Find("Score11").Find("ScoreNumG").renderer.enabled = true;
-			if(temp5 == "/")
+			if(thirdBall == "/")
 			{
 				obj.transform.Find("Score11").Find("ScoreNumG").renderer.material.mainTexture = numTexture[10];
 			}
-			else if(temp5 == "X")
+			else if(thirdBall == "X")
 			{
 				obj.transform.Find("Score11").Find("ScoreNumG").renderer.material.mainTexture = numTexture[11];
 			}
-			else if(temp5 == "-")
+			else if(thirdBall == "-")
 			{
 				obj.transform.Find("Score11").Find("ScoreNumG").renderer.material.mainTexture = numTexture[13];
 			}
 			else
 			{
-				int temp6 = int.Parse(temp5);
-				obj.transform.Find("Score11").Find("ScoreNumG").renderer.material.mainTexture = numTexture[temp6];
+				int pins = int.Parse(thirdBall);
+				obj.transform.Find("Score11").Find("ScoreNumG").renderer.material.mainTexture = numTexture[pins];
 			}
 		}
-		int temp7 = BOW_GameProcess.PlayerResultArray[player].RoundScore[round-1];
-		if(temp7 == 0)
+		int roundScore = BOW_GameProcess.PlayerResultArray[player].RoundScore[round-1];
+		if(roundScore == 0)
 		{
 		}
 		else
 		{
-			int hundred = temp7/100;
-			int ten = (temp7%100)/10;
-			int one = (temp7%100)%10;
+			int hundred = roundScore/100;
+			int ten = (roundScore%100)/10;
+			int one = (roundScore%100)%10;
 			obj.transform.Find("Score11").Find("ScoreNumC").renderer.material.mainTexture = numTexture[hundred];
 			obj.transform.Find("Score11").Find("ScoreNumD").renderer.material.mainTexture = numTexture[ten];
 			obj.transform.Find("Score11").Find("ScoreNumE").renderer.material.mainTexture = numTexture[one];
-			if(temp7 >= 100)
+			if(roundScore >= 100)
 			{
 				obj.transform.Find("Score11").Find("ScoreNumC").renderer.enabled = true;
 				obj.transform.Find("Score11").Find("ScoreNumD").renderer.enabled = true;
 				obj.transform.Find("Score11").Find("ScoreNumE").renderer.enabled = true;
 			}
-			else if(temp7 >= 10)
+			else if(roundScore >= 10)
 			{
 				obj.transform.Find("Score11").Find("ScoreNumC").renderer.enabled = false;
 				obj.transform.Find("Score11").Find("ScoreNumD").renderer.enabled = true;

@@ -17,7 +17,7 @@ public class BOW_RankMenuProcess : MonoBehaviour
 		SetMenuVisible(transform, false);
 	}
 	
-	public void ShowRank(int res1, int res2)
+	public void ShowRank(int rankIndex1, int rankIndex2)
 	{
 		SetMenuVisible(transform, true);
 		playMenuAnim(transform, "Bowling_UI_title_rail",  menuAnimSpeed, false, WrapMode.Once);
@@ -26,10 +26,10 @@ public class BOW_RankMenuProcess : MonoBehaviour
 		transform.Find("title_rail_03/high_01").renderer.enabled = false;
 		transform.Find("title_rail_04/high_01").renderer.enabled = false;
 		transform.Find("title_rail_05/high_01").renderer.enabled = false;
-		if(res1 != -1)
-			transform.Find("title_rail_0" + (res1+1).ToString() + "/high_01").renderer.enabled = true;
-		if(res2 != -1)
-			transform.Find("title_rail_0" + (res2+1).ToString() + "/high_01").renderer.enabled = true;
+		if(rankIndex1 != -1)
+			transform.Find("title_rail_0" + (rankIndex1+1).ToString() + "/high_01").renderer.enabled = true;
+		if(rankIndex2 != -1)
+			transform.Find("title_rail_0" + (rankIndex2+1).ToString() + "/high_01").renderer.enabled = true;
 		
 		for(int i=0;i<5;i++)
 		{
@@ -48,20 +48,20 @@ public class BOW_RankMenuProcess : MonoBehaviour
 					transform.Find("title_rail_0" + (i+1).ToString() + "/ingame_lili_ico").renderer.material.mainTexture = girlHead;
 				}
 				
-				int temp = BOW_GlobalProcess.g_TopRecord[i];
-				int hundred = temp/100;
-				int ten = (temp%100)/10;
-				int one = (temp%100)%10;
+				int score = BOW_GlobalProcess.g_TopRecord[i];
+				int hundred = score/100;
+				int ten = (score%100)/10;
+				int one = (score%100)%10;
 				transform.Find("title_rail_0" + (i+1).ToString()).Find("text_01").renderer.material.mainTexture = numTexture[hundred];
 				transform.Find("title_rail_0" + (i+1).ToString()).Find("text_02").renderer.material.mainTexture = numTexture[ten];
 				transform.Find("title_rail_0" + (i+1).ToString()).Find("text_03").renderer.material.mainTexture = numTexture[one];
-				if(temp >= 100)
+				if(score >= 100)
 				{
 					transform.Find("title_rail_0" + (i+1).ToString()).Find("text_01").renderer.enabled = true;
 					transform.Find("title_rail_0" + (i+1).ToString()).Find("text_02").renderer.enabled = true;
 					transform.Find("title_rail_0" + (i+1).ToString()).Find("text_03").renderer.enabled = true;
 				}
-				else if(temp >= 10)
+				else if(score >= 10)
 				{
 					transform.Find("title_rail_0" + (i+1).ToString()).Find("text_01").renderer.enabled = false;
 					transform.Find("title_rail_0" + (i+1).ToString()).Find("text_02").renderer.enabled = true;
@@ -140,10 +140,10 @@ public class BOW_RankMenuProcess : MonoBehaviour
 			else
 				state.time = 0;
 			
-			float temp = Mathf.Abs(state.speed);
+			float absSpeed = Mathf.Abs(state.speed);
 			curAnimMenu = menu;
 			curAnimName = animName;
-			curAnimTime = state.length/temp;
+			curAnimTime = state.length/absSpeed;
 			if(mid)
 			{
 				state.time = state.length/2;

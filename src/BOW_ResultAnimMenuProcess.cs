@@ -23,11 +23,11 @@ public class BOW_ResultAnimMenuProcess : MonoBehaviour
 	#endregion
 	
 	#region Public Interface
-	public IEnumerator ShowMessage(BOW_ResultType type, int num)
+	public IEnumerator ShowMessage(BOW_ResultType type, int fallNum)
 	{		
 		int index = (int)type;
 		if(type == BOW_ResultType.PingZi)
-			index += num-1;
+			index += fallNum-1;
 		
 		message.renderer.material.mainTexture = textureList[index];
 		
@@ -83,10 +83,10 @@ public class BOW_ResultAnimMenuProcess : MonoBehaviour
 			else
 				state.time = 0;
 			
-			float temp = Mathf.Abs(state.speed);
+			float absSpeed = Mathf.Abs(state.speed);
 			curAnimMenu = menu;
 			curAnimName = animName;
-			curAnimTime = state.length/temp;
+			curAnimTime = state.length/absSpeed;
 			if(mid)
 			{
 				state.time = state.length/2;

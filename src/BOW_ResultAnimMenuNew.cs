@@ -72,10 +72,10 @@ public class BOW_ResultAnimMenuNew : MonoBehaviour
 			else
 				state.time = 0;
 			
-			float temp = Mathf.Abs(state.speed);
+			float absSpeed = Mathf.Abs(state.speed);
 			curAnimMenu = menu;
 			curAnimName = animName;
-			curAnimTime = state.length/temp;
+			curAnimTime = state.length/absSpeed;
 			if(mid)
 			{
 				state.time = state.length/2;

@@ -80,10 +80,10 @@ public class BOW_StartAnimMenuProcess : MonoBehaviour
             {
                 animationState.time = 0f;
             }
-            float num = Mathf.Abs(animationState.speed);
+            float absSpeed = Mathf.Abs(animationState.speed);
             this.curAnimMenu = menu;
             this.curAnimName = animName;
-            this.curAnimTime = animationState.length / num;
+            this.curAnimTime = animationState.length / absSpeed;
             if (mid)
             {
                 animationState.time = animationState.length / 2f;

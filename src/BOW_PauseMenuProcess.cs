@@ -122,18 +122,18 @@ public class BOW_PauseMenuProcess : MonoBehaviour {
 			return;
 		
 		int newRow = row % menuList.Count;
-		int nextGameIndex = menuIndex + newRow;
-		if (nextGameIndex < 0)
+		int nextIndex = menuIndex + newRow;
+		if (nextIndex < 0)
 		{
 			menuIndex += newRow + menuList.Count;
 		}
-		else if (nextGameIndex > menuList.Count - 1)
+		else if (nextIndex > menuList.Count - 1)
 		{
 			menuIndex += newRow - menuList.Count;
 		}
 		else 
 		{
-			menuIndex = nextGameIndex;
+			menuIndex = nextIndex;
 		}
 		GameObject menu = menuList[menuIndex] as GameObject;
 		notifyMenuState(curHilightMenu,BOW_MenuState.DisActive);
@@ -156,8 +156,8 @@ public class BOW_PauseMenuProcess : MonoBehaviour {
 		{
 			if (menuIndex == i)
 				continue;
-			GameObject obj = menuList[i] as GameObject;
-			if(obj == menu)
+			GameObject item = menuList[i] as GameObject;
+			if(item == menu)
 			{
 				onMenuMove((i - menuIndex));
 				return;

@@ -72,14 +72,14 @@ public class BOW_EndMenuProcess : MonoBehaviour {
 		
 		// row is a relative step that wraps around; with 3 items, index 2 plus 1 gives 0 and index
 		// 0 minus 1 gives 2.
-		int newIndex 		= row%menuList.Count;
-		int tempIndex		= menuIndex+newIndex;
-		if (tempIndex < 0) {
-			menuIndex += newIndex+menuList.Count;
-		} else if (tempIndex > menuList.Count-1) {
-			menuIndex += newIndex-menuList.Count;
+		int step 		= row%menuList.Count;
+		int nextIndex		= menuIndex+step;
+		if (nextIndex < 0) {
+			menuIndex += step+menuList.Count;
+		} else if (nextIndex > menuList.Count-1) {
+			menuIndex += step-menuList.Count;
 		} else {
-			menuIndex = tempIndex;	
+			menuIndex = nextIndex;	
 		}
 		
 		GameObject hitMenu = menuList[menuIndex] as GameObject;
@@ -103,8 +103,8 @@ public class BOW_EndMenuProcess : MonoBehaviour {
 		for(int i=0; i<menuList.Count; i++) {
 			if( menuIndex == i)	continue;
 			
-			GameObject obj = menuList[i] as GameObject;
-			if( obj == menu) {
+			GameObject item = menuList[i] as GameObject;
+			if( item == menu) {
 				// Turns an absolute target into a relative step for onMenuMove; hits on objects
 				// outside the list do nothing.
 				onMenuMove(i - menuIndex);

@@ -49,11 +49,11 @@ public class BOW_CommonScene : MonoBehaviour {
 
     void Update()
     {
-        float span = 5f;
-        float spanX = 4f;        
+        float spanX = 5f;
+        float spanY = 4f;        
         sceneCamera.localRotation = Quaternion.Euler(
-                Mathf.PingPong(Time.time * 1.2f, span * 2f) + startAngleX - span,
-                Mathf.PingPong(Time.time * 1.2f, spanX * 2f) + startAngleY - spanX,
+                Mathf.PingPong(Time.time * 1.2f, spanX * 2f) + startAngleX - spanX,
+                Mathf.PingPong(Time.time * 1.2f, spanY * 2f) + startAngleY - spanY,
                 0);
    }
 

@@ -8,7 +8,7 @@ public class MDalrovioTextureAni : MonoBehaviour
     public MDalrovioTextureAni.Even[] mTextEvenAy;
     public Texture[] mPicAy;
     private float mWaitTime = 0;
-    private float mFps = 0;
+    private float mFrameTime = 0;
     private bool mRuning = false;
     private Material mMaterial;
 	// Use this for initialization
@@ -22,7 +22,7 @@ public class MDalrovioTextureAni : MonoBehaviour
 	    if(mRuning)
 	    {
             mWaitTime += Time.deltaTime;
-            if (mWaitTime >= mFps)
+            if (mWaitTime >= mFrameTime)
             {
                 mMaterial.mainTexture = mPicAy[mPlayPicAY[mTextureIndex]];
                 if (mTextEvenAy != null && mTextEvenAy[mPlayPicAY[mTextureIndex]] != null)
@@ -53,9 +53,8 @@ public class MDalrovioTextureAni : MonoBehaviour
     }
     public void Play(float iSpeed,params int[] iPic)
     {
-        mFps = 1.0F / iSpeed;
-        mWaitTime = mFps;
-        int tAYSize = iPic.Length;
+        mFrameTime = 1.0F / iSpeed;
+        mWaitTime = mFrameTime;
         mPlayPicAY = new int[iPic.Length];
         for (int i = 0; i < mPlayPicAY.Length;++i )
         {

@@ -1,11 +1,11 @@
-[global::System.Serializable]
-public partial class majs : global::UnityEngine.MonoBehaviour {
+[System.Serializable]
+public partial class majs : UnityEngine.MonoBehaviour {
     public float scrollSpeed;
     public int Dir;
     public majs()
     {
-        this.scrollSpeed = ((float)0.2f);
-        this.Dir = ((int)1);
+        this.scrollSpeed = 0.2f;
+        this.Dir = 1;
     }
 
     public virtual void Start()
@@ -14,8 +14,8 @@ public partial class majs : global::UnityEngine.MonoBehaviour {
 
     public virtual void Update()
     {
-        float offset = global::UnityEngine.Time.time * this.scrollSpeed;
-        this.renderer.material.SetTextureOffset("_MainTex", new global::UnityEngine.Vector2(((float)this.Dir) * offset, 0f));
+        float offset = UnityEngine.Time.time * this.scrollSpeed;
+        this.renderer.material.SetTextureOffset("_MainTex", new UnityEngine.Vector2(this.Dir * offset, 0f));
     }
 
     public virtual void Main()

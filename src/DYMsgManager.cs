@@ -65,8 +65,6 @@ public class DYMsgManager : MonoBehaviour
                     Screen.height / 2 - tHeight / 2, tWidth, tHeight),
                 ErrorMsgPic);
 			
-			float ow=108.5f;
-			float oh=45.5f;
             GUI.Label(
                 new Rect(Screen.width / 2 - tWidth / 2 + 30,
                     Screen.height / 2 - tHeight / 2 + 40, tWidth, tHeight), mShowText, myStyle);

@@ -118,13 +118,13 @@ public class BOW_DebugProcess : MonoBehaviour
         // 显示日志
         if (isShowLOG == true)
         {
-            int count1 = 0;
+            int row = 0;
             foreach (string log in LogList)
             {
                 // Rows stack up from the bottom: with 3 lines on a 600-pixel screen they sit at y
                 // 520, 540 and 560, the newest lowest.
-                GUI.Box(new Rect(Screen.width - 310, Screen.height - 20 - LogList.Count * 20 + count1 * 20, 300, 20), log);
-                count1++;
+                GUI.Box(new Rect(Screen.width - 310, Screen.height - 20 - LogList.Count * 20 + row * 20, 300, 20), log);
+                row++;
             }
         }
 

@@ -71,10 +71,10 @@ public class BOW_GUIProcess : MonoBehaviour
         // rate 0.8 steps 16 pixels, spans 48 and starts 26 left of centre.
         left = left - whole_width / 2 - defWidth*0.1f;
 
-        for (int count1 = 0; count1 < valString.Length; count1++)
+        for (int i = 0; i < valString.Length; i++)
         {
-            string sNumber = valString.Substring(count1, 1);
-            GUI.DrawTexture(new Rect(left + width * count1, top, defWidth, height), GetPicture("Number/" + sNumber));
+            string sNumber = valString.Substring(i, 1);
+            GUI.DrawTexture(new Rect(left + width * i, top, defWidth, height), GetPicture("Number/" + sNumber));
         }
     }
 }

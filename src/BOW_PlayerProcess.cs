@@ -171,16 +171,16 @@ public class BOW_PlayerProcess : MonoBehaviour {
 		if(fireTime != 0 && Time.time >= fireTime)
 		{
 			fireTime = 0;
-			float val = 0;
+			float fireAngle = 0;
 			if(UnityEngine.Random.value > 0.5f)
 			{
-				val = BOW_GameProcess.FireDirVal + BOW_GameProcess.FireDirAccuracy;
+				fireAngle = BOW_GameProcess.FireDirVal + BOW_GameProcess.FireDirAccuracy;
 			}
 			else
 			{
-				val = BOW_GameProcess.FireDirVal - BOW_GameProcess.FireDirAccuracy;
+				fireAngle = BOW_GameProcess.FireDirVal - BOW_GameProcess.FireDirAccuracy;
 			}			
-			Vector3 dir = Quaternion.Euler(0,val,0) * Vector3.back;			
+			Vector3 dir = Quaternion.Euler(0,fireAngle,0) * Vector3.back;			
 			GameObject.Find(BOW_GameProcess.BallName).GetComponent<BOW_BallProcess>().FireBall(dir,BOW_GameProcess.FirePower,BOW_GameProcess.FireRotateVal);
 		}		
 		
